@@ -1,0 +1,7 @@
+public interface IQuitGameNotice
+{
+    /// <summary>
+    /// Called before the application quits.
+    /// </summary>
+    void onPrepareApplicationQuit();
+}

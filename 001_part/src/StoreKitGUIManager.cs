@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty Android placeholder with no GUI.
+/// </summary>
+public class StoreKitGUIManager : MonoBehaviour {
+}

@@ -1,0 +1,6 @@
+public interface ISaveSerializable {
+	/// <summary>
+	/// Implementers append to the shared serializer instead of returning a string.
+	/// </summary>
+	void AppendSaveString(SaveSerializer serializer);
+}
