@@ -1,0 +1,2 @@
+// Namespaces that the scripts import but that hold nothing they use.
+namespace P31RestKit { }
