@@ -1,11 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each test starts on an empty engine with its own data folder.</summary>
+/// <summary>Each test starts on an empty engine with its own data folder, the default settings and no
+/// player loaded; it can start the game and tap what the screen shows.</summary>
 public abstract class Fresh : IDisposable
 {
     protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
@@ -17,6 +19,8 @@ public abstract class Fresh : IDisposable
         Directory.CreateDirectory(dataDir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         PlayerPrefs.Reload();
+        GameConfig.load();
+        Inventory.mainInstance = null;
     }
 
     public virtual void Dispose()
@@ -24,5 +28,33 @@ public abstract class Fresh : IDisposable
         EngineLoop.Reset();
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
         try { Directory.Delete(dataDir, true); } catch (IOException) { }
+    }
+
+    /// <summary>The game as the host starts it, run for a first frame.</summary>
+    protected static void StartGame()
+    {
+        new GameObject("GameStart").AddComponent<GameStart>();
+        EngineLoop.Frame();
+    }
+
+    /// <summary>From a new start to the login screen.</summary>
+    protected static void StartToLogin()
+    {
+        StartGame();
+        EngineLoop.Run(7);
+        Tap("btnStart");
+    }
+
+    protected static GUIDraw Drawn(string text) => GUI.lastFrame.FirstOrDefault(d => d.text == text);
+    protected static bool Shows(string text) => GUI.lastFrame.Any(d => d.text != null && d.text.Contains(text));
+
+    /// <summary>Taps the middle of what the last frame drew with that text (or at that index), then
+    /// runs the frame that sees it and the next one.</summary>
+    protected static void Tap(string text, int index = 0)
+    {
+        Rect r = GUI.lastFrame.Where(d => d.text == text).ElementAt(index).rect;
+        GUI.Tap(r.x + r.width / 2, r.y + r.height / 2);
+        EngineLoop.Frame();
+        EngineLoop.Frame();
     }
 }

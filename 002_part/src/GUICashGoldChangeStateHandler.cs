@@ -164,19 +164,19 @@ public class GUICashGoldChangeStateHandler : GUIStateHandler, ItemmallPayStateLi
                 {
                     // The click is logged before the purchase starts, so it is recorded even when
                     // buyItemmall ignores it.
-                    DLogPluginHelper.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, getItemmall1());
+                    PriroNorDLogPlugin.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, getItemmall1());
                     buyItemmall(getItemmall1());
                     return true;
                 }
                 if (name == "buy20Btn")
                 {
-                    DLogPluginHelper.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, getItemmall2());
+                    PriroNorDLogPlugin.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, getItemmall2());
                     buyItemmall(getItemmall2());
                     return true;
                 }
                 if (name == "buy30Btn")
                 {
-                    DLogPluginHelper.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, getItemmall3());
+                    PriroNorDLogPlugin.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, getItemmall3());
                     buyItemmall(getItemmall3());
                     return true;
                 }
@@ -221,7 +221,7 @@ public class GUICashGoldChangeStateHandler : GUIStateHandler, ItemmallPayStateLi
             }
             else if (componentGroup._groupName == "ItemmallGold" && name == "btnBuy")
             {
-                DLogPluginHelper.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, GameConfig.GOLDCOIN500_IDENTIFIER());
+                PriroNorDLogPlugin.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, GameConfig.GOLDCOIN500_IDENTIFIER());
                 buyItemmall(GameConfig.GOLDCOIN500_IDENTIFIER());
                 return true;
             }
@@ -297,7 +297,7 @@ public class GUICashGoldChangeStateHandler : GUIStateHandler, ItemmallPayStateLi
                     if (ServerDownloadDataPool.Instance != null && ServerDownloadDataPool.Instance.BuyButtonRegionData.EnableImgButton > 0 &&
                         GUIMain.Instance.drawDummyButton(position))
                     {
-                        DLogPluginHelper.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, getItemmall1());
+                        PriroNorDLogPlugin.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, getItemmall1());
                         buyItemmall(getItemmall1());
                     }
                 }
@@ -346,7 +346,7 @@ public class GUICashGoldChangeStateHandler : GUIStateHandler, ItemmallPayStateLi
                     if (ServerDownloadDataPool.Instance != null && ServerDownloadDataPool.Instance.BuyButtonRegionData.EnableImgButton > 0 &&
                         GUIMain.Instance.drawDummyButton(position))
                     {
-                        DLogPluginHelper.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, getItemmall2());
+                        PriroNorDLogPlugin.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, getItemmall2());
                         buyItemmall(getItemmall2());
                     }
                 }
@@ -391,7 +391,7 @@ public class GUICashGoldChangeStateHandler : GUIStateHandler, ItemmallPayStateLi
                     if (ServerDownloadDataPool.Instance != null && ServerDownloadDataPool.Instance.BuyButtonRegionData.EnableImgButton > 0 &&
                         GUIMain.Instance.drawDummyButton(position))
                     {
-                        DLogPluginHelper.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, getItemmall3());
+                        PriroNorDLogPlugin.customEventFlow("BuyGoldCoinBtnClick", _popupPlace, _popupBtn, getItemmall3());
                         buyItemmall(getItemmall3());
                     }
                 }
@@ -601,7 +601,7 @@ public class GUICashGoldChangeStateHandler : GUIStateHandler, ItemmallPayStateLi
 
     public void purchaseSuccessful(ItemmallPurchaseDetail itemmallPurchaseDetail)
     {
-        DLogPluginHelper.customEventFlow("BuyGoldSuccess", _popupPlace, _popupBtn, itemmallPurchaseDetail._productIdentifier);
+        PriroNorDLogPlugin.customEventFlow("BuyGoldSuccess", _popupPlace, _popupBtn, itemmallPurchaseDetail._productIdentifier);
 
         // Offline builds grant the goods here. A NoticeItemmallEvent set by the caller after
         // display replaces the shop's default notice.

@@ -448,7 +448,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 			null,
 			"loginCancel",
 			TextResLang.get(GameConfig.TextResGroupEnum.Popup, 2),
-			PopupType.AUTO_CANCEL_3S);
+			PopupType.AUTO_DISMISS, PopupButtonType.NONE, PopupButtonType.NONE, 3f);
 		GUIPopupStateHandler.Instance.addPopup(popupInfo);
 	}
 
@@ -624,7 +624,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 						null,
 						"login",
 						TextResLang.get(GameConfig.TextResGroupEnum.Popup, 0),
-						PopupType.AUTO_CANCEL_2S);
+						PopupType.AUTO_DISMISS);
 					GUIPopupStateHandler.Instance.addPopup(popupInfo);
 					if (GameConfig.EnableLoadingScene)
 					{
@@ -881,7 +881,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 						null,
 						"login",
 						TextResLang.get(GameConfig.TextResGroupEnum.Popup, 0),
-						PopupType.AUTO_CANCEL_2S);
+						PopupType.AUTO_DISMISS);
 					GUIPopupStateHandler.Instance.addPopup(popupInfo);
 				}
 			}
@@ -906,7 +906,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 					null,
 					"login",
 					TextResLang.get(GameConfig.TextResGroupEnum.Popup, 0),
-					PopupType.AUTO_CANCEL_2S);
+					PopupType.AUTO_DISMISS);
 				GUIPopupStateHandler.Instance.addPopup(popupInfo);
 			}
 		}
@@ -931,7 +931,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 				null,
 				"login",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 0),
-				PopupType.AUTO_CANCEL_2S);
+				PopupType.AUTO_DISMISS);
 			GUIPopupStateHandler.Instance.addPopup(popupInfo);
 		}
 	}
@@ -949,7 +949,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 				null,
 				"login",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 0),
-				PopupType.AUTO_CANCEL_2S);
+				PopupType.AUTO_DISMISS);
 			GUIPopupStateHandler.Instance.addPopup(popupInfo);
 		}
 	}
@@ -1010,7 +1010,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 				null,
 				"login",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 0),
-				PopupType.AUTO_CANCEL_2S);
+				PopupType.AUTO_DISMISS);
 			GUIPopupStateHandler.Instance.addPopup(popupInfo);
 		}
 	}

@@ -196,7 +196,7 @@ public class GUIRankingPrizeListStateHandler : GUIStateHandler {
 				CompetitionPrizeInfo prizeInfo = this._prizeInfoList[i];
 
 				// remove place 0, and those who had nothing to be rewarded
-				if (prizeInfo._prizeStatus == CompetitionPrizeInfo.PrizeStatus.PLACE_0 ||
+				if (prizeInfo._prizeStatus == CompetitionPrizeInfo.PrizeStatus.NOT_JOIN ||
 					prizeInfo._prizeStatus == CompetitionPrizeInfo.PrizeStatus.NO_PRIZE)
 				{
 					this._prizeInfoList.RemoveAt(i);

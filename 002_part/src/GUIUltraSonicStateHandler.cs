@@ -179,7 +179,7 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
    
    // @Override
    public override void enterState(EnterStateParam param) {
-      UltrasonicPlugin.addReceivedEvent(OnReceivedUltrasonicCode);
+      UltraSonic.addReceivedEvent(OnReceivedUltrasonicCode);
       
       if(param != null && param is EnterStateStringParam) {
          EnterStateStringParam enterStateParam = (EnterStateStringParam)param;
@@ -195,9 +195,9 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
    public override void leaveState() {
       CancelInvoke("startReceive");
       
-      UltrasonicPlugin.removeReceivedEvent(OnReceivedUltrasonicCode);
-      if(UltrasonicPlugin.isReceiving) {
-         UltrasonicPlugin.stopReceive();
+      UltraSonic.removeReceivedEvent(OnReceivedUltrasonicCode);
+      if(UltraSonic.isReceiving) {
+         UltraSonic.stopReceive();
       }
 
       
@@ -491,8 +491,8 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
    
    private void changeMode(Mode mode) {
       if(_selectedMode == Mode.Ultrasonic) {
-         if(UltrasonicPlugin.isReceiving) {
-            UltrasonicPlugin.stopReceive();
+         if(UltraSonic.isReceiving) {
+            UltraSonic.stopReceive();
          }
 
          CancelInvoke("startReceive");
@@ -528,8 +528,8 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
    }
    
    private void startReceive() {
-      if(!UltrasonicPlugin.isReceiving) {
-         UltrasonicPlugin.startReceive();
+      if(!UltraSonic.isReceiving) {
+         UltraSonic.startReceive();
       }
    }
    
@@ -555,7 +555,7 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
    private IEnumerator requestSendGetMoney() {
 
       // 向對方請求要數字
-      UltrasonicPlugin.send(START_CODE);
+      UltraSonic.send(START_CODE);
       _sendingState = 2;
       _receivedMoney = 0;
 
@@ -583,7 +583,7 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
 
          yield return new WaitForSeconds(0.5f);
 
-         UltrasonicPlugin.send(VERIFY_CODE);
+         UltraSonic.send(VERIFY_CODE);
       }
       _sendingState = 0;
       _receivedMoney = 0;

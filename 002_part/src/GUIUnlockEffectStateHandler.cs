@@ -1,7 +1,7 @@
 using UnityEngine;
 using GUIStateEnum;
 using GUIDefinition;
-using GUIMain;
+using static GUIMain;
 
 public class GUIUnlockEffectStateHandler : GUIStateHandler
 {

@@ -4,7 +4,7 @@ using System.Collections;
 using UnityEngine;
 using GUIStateEnum;
 using GUIDefinition;
-using GUIMain;
+using static GUIMain;
 
 public class GUIUpgradeTipsHandler : GUIStateHandler 
 {

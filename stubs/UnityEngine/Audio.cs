@@ -30,6 +30,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
+        public bool mute { get; set; }
         public void PlayOneShot(AudioClip clip) { }
     }
 

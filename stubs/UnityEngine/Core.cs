@@ -138,6 +138,15 @@ namespace UnityEngine
             return file == null ? null : new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
         }
         public static T Load<T>(string path) where T : Object => Load(path) as T;
+
+        /// <summary>Every text file in a folder under Resources.</summary>
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            string dir = Path.Combine(root, path);
+            if (!Directory.Exists(dir)) return new T[0];
+            return Directory.GetFiles(dir).OrderBy(f => f)
+                .Select(f => new TextAsset { name = Path.GetFileNameWithoutExtension(f), text = File.ReadAllText(f) }).OfType<T>().ToArray();
+        }
     }
 
     public class WWW : IWaitable

@@ -19,9 +19,6 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
         internal static string _levelToLoad;
 
-        /// <summary>Called after a level has been loaded, with its name (the start builds it).</summary>
-        public static event Action<string> levelLoaded;
-
         internal static IEnumerable<GameObject> Live => _objects.Where(g => !g._destroyed).ToArray();
         internal static void Register(GameObject go) => _objects.Add(go);
 
@@ -61,7 +58,7 @@ namespace UnityEngine
                 foreach (GameObject go in Live) if (!go._dontDestroyOnLoad) Destroy(go);
                 DestroyPending();
                 Application.loadedLevelName = level;
-                levelLoaded?.Invoke(level);
+                ForEachBehaviour(b => Call(b, "OnLevelWasLoaded", 0, false));
             }
         }
 
@@ -112,7 +109,6 @@ namespace UnityEngine
             _notStarted.Clear();
             while (_posted.TryDequeue(out _)) { }
             _levelToLoad = null;
-            levelLoaded = null;
             Application.loadedLevelName = string.Empty;
             GUI.Reset();
         }

@@ -3,6 +3,7 @@
 // loop (Tap) or typed text (Type) is answered by the button or text field under it.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -56,6 +57,9 @@ namespace UnityEngine
         static string _pendingText;
         static int _fieldId, _focusedField = -1;
 
+        /// <summary>The control that took the last tap; null when it hit none.</summary>
+        public static GUIDraw lastTapTaken { get; private set; }
+
         /// <summary>What the last whole frame drew.</summary>
         public static List<GUIDraw> lastFrame { get; private set; } = new List<GUIDraw>();
 
@@ -68,6 +72,7 @@ namespace UnityEngine
         {
             _tap = _pendingTap;
             _pendingTap = null;
+            if (_tap != null) lastTapTaken = null;
             _drawing = new List<GUIDraw>();
             _offsets.Clear();
             _offset = Vector2.zero;
@@ -109,6 +114,7 @@ namespace UnityEngine
         {
             if (_tap == null || !enabled || !screen.Contains(_tap.Value)) return false;
             _tap = null;
+            lastTapTaken = _drawing.LastOrDefault(d => d.rect.Equals(screen));
             return true;
         }
 
@@ -155,14 +161,15 @@ namespace UnityEngine
         {
             int id = _fieldId++;
             Rect screen = ToScreen(position);
+            GUIDraw field = new GUIDraw { kind = kind, rect = screen, text = shown };
+            _drawing.Add(field);
             if (Hit(screen)) _focusedField = id;
             if (id == _focusedField && _pendingText != null)
             {
                 text = _pendingText.Length > maxLength ? _pendingText.Substring(0, maxLength) : _pendingText;
-                shown = kind == "textfield" ? text : new string('*', text.Length);
+                field.text = kind == "textfield" ? text : new string('*', text.Length);
                 _pendingText = null;
             }
-            _drawing.Add(new GUIDraw { kind = kind, rect = screen, text = shown });
             return text;
         }
     }

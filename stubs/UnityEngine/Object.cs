@@ -37,6 +37,8 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) =>
             EngineLoop.Live.SelectMany(g => g._components).FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c));
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            EngineLoop.Live.SelectMany(g => g._components).Where(c => !c._destroyed).OfType<T>().ToArray();
     }
 
     public class GameObject : Object

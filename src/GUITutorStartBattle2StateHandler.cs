@@ -1,0 +1,6 @@
+/// <summary>
+/// Tutor lesson.
+/// </summary>
+public class GUITutorStartBattle2StateHandler : GUIStateHandler
+{
+}

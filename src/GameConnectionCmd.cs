@@ -1,0 +1,6 @@
+/// <summary>
+/// A command sent to the game server.
+/// </summary>
+public class GameConnectionCmd
+{
+}
