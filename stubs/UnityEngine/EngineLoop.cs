@@ -115,6 +115,7 @@ namespace UnityEngine
             levelLoaded = null;
             Application.loadedLevelName = string.Empty;
             GUI.Reset();
+            Microphone.Reset();
         }
 
         internal static void SendMessage(GameObject go, string methodName, object value)
