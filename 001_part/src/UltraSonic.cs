@@ -9,12 +9,12 @@ public class UltraSonic : MonoBehaviour
     /// <summary>
     /// Handlers run on the receive thread, not the Unity main thread.
     /// </summary>
-    public static void addReceivedEvent(Action<ulong> action) 
+    public static void addReceivedEvent(Action<ulong, int, int> action) 
     {
         UltraSonicAndroid.receivedEvent += action;
     }
 
-    public static void removeReceivedEvent(Action<ulong> action) 
+    public static void removeReceivedEvent(Action<ulong, int, int> action) 
     {
         UltraSonicAndroid.receivedEvent -= action;
     }

@@ -49,7 +49,7 @@ public class UltraSonicAndroid : MonoBehaviour
     private static float[] wave32f;
     private static bool canPlaySound = false;
 
-    public static event Action<UInt64> receivedEvent;
+    public static event Action<UInt64, int, int> receivedEvent; // code, length value, version 0
     private static bool _isReceiving = false;
     private static bool doGetNew = true;
     private static short[] receiveBuffer = new short[1024];
@@ -381,7 +381,7 @@ public class UltraSonicAndroid : MonoBehaviour
                     if(ret == True)
                     {
                         if(receivedEvent != null)
-                            receivedEvent(decodeData[0]);
+                            receivedEvent(decodeData[0], len, 0);
 
                         Debug.Log ("decode sucess");
                         Thread.Sleep(waitToContinueDelay*2);
