@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Sound codes: the codec stand-in, the speaker and microphone, UltraSonic's send and receive.</summary>
+public class UltraSonicTests : Fresh
+{
+    // Runs frames, giving the game's threads a little real time, until done() or the timeout.
+    static bool RunUntil(Func<bool> done, float seconds = 10)
+    {
+        for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameTime)
+        {
+            EngineLoop.Frame();
+            Thread.Sleep(2);
+        }
+        return done();
+    }
+
+    // Waits until the receive thread has let go of the microphone (and cleared itself, just after).
+    static void Released()
+    {
+        Assert.True(RunUntil(() => !Microphone.IsRecording(null)));
+        Thread.Sleep(20);
+    }
+
+    // What a reception makes of a wave heard quieter, after some silence.
+    (ulong, int) Receive(float[] wave, int offset)
+    {
+        string path = Path.Combine(dataDir, "mic.wav");
+        WavFile.Write(path, new float[offset].Concat(wave.Select(f => f * 0.3f)).ToArray());
+        Microphone.Hear(path);
+        (ulong, int)? got = null;
+        Action<ulong, int, int> heard = (code, len, version) => got = (code, len);
+        UltraSonic.addReceivedEvent(heard);
+        UltraSonic.startReceive();
+        RunUntil(() => got != null);
+        UltraSonic.removeReceivedEvent(heard);
+        UltraSonic.stopReceive();
+        Released();
+        return got ?? default;
+    }
+
+    static float[] Speaker() => WavFile.Read(WavFile.speakerPath);
+
+    [Fact]
+    public void SendPlaysOneCodeAtATimeOnTheSpeaker()
+    {
+        Assert.False(UltraSonic.send(1UL << 18)); // send uses length 28: 18 bits
+        Assert.True(UltraSonic.send(12345));
+        Assert.True(RunUntil(() => File.Exists(WavFile.speakerPath)));
+        Assert.Equal(52207, Speaker().Length);
+        Assert.True(Speaker().Max() > 0.5f);
+        File.Delete(WavFile.speakerPath);
+        lock (UltraSonicAndroid.codedata) // holding the clip keeps the send thread from finishing
+        {
+            Assert.True(UltraSonic.send(5));
+            Assert.False(UltraSonic.send(6));
+        }
+        Assert.True(RunUntil(() => File.Exists(WavFile.speakerPath)));
+    }
+
+    [Fact]
+    public void ReceptionHearsWhatTheSpeakerPlayed()
+    {
+        Assert.True(UltraSonic.send(0x2ABCD));
+        Assert.True(RunUntil(() => File.Exists(WavFile.speakerPath)));
+        Assert.Equal((0x2ABCDUL, 28), Receive(Speaker(), 12345));
+    }
+
+    [Theory]
+    [InlineData(4095UL, 21)]
+    [InlineData(0x1234567UL, 40)]
+    public void CodecWaveDecodesToItsCodeAndLength(ulong code, int len)
+    {
+        Assert.Equal(0, UltraSonicAndroid.SendSonicCode(code, 19));
+        Assert.Equal(1, UltraSonicAndroid.SendSonicCode(code, len));
+        List<float> wave = new List<float>();
+        IntPtr chunk = IntPtr.Zero;
+        for (int n; (n = UltraSonicAndroid.GetCodeWave(ref chunk, 1411)) > 0;)
+        {
+            float[] samples = new float[n];
+            Marshal.Copy(chunk, samples, 0, n);
+            wave.AddRange(samples);
+        }
+        Assert.InRange(wave.Count, 1, 52207);
+        Assert.Equal((code, len), Receive(wave.ToArray(), (int)(code % 30011)));
+    }
+
+    [Fact]
+    public void StopAndSendEndTheReception()
+    {
+        UltraSonic.startReceive();
+        Assert.True(UltraSonic.isReceiving && Microphone.IsRecording(null));
+        EngineLoop.Run(0.5f);
+        UltraSonic.stopReceive();
+        Released();
+        Assert.False(UltraSonic.isReceiving);
+
+        UltraSonic.startReceive();
+        EngineLoop.Run(0.5f);
+        Assert.True(UltraSonic.send(7));
+        Assert.False(UltraSonic.isReceiving);
+        Released();
+        Assert.True(RunUntil(() => File.Exists(WavFile.speakerPath)));
+    }
+}
