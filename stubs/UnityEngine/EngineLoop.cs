@@ -111,6 +111,7 @@ namespace UnityEngine
             _levelToLoad = null;
             Application.loadedLevelName = string.Empty;
             GUI.Reset();
+            Microphone.Reset();
         }
 
         internal static void SendMessage(GameObject go, string methodName, object value)
