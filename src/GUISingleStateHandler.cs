@@ -15,8 +15,13 @@ public class GUISingleStateHandler<T> : GUIStateHandler where T : GUISingleState
 		_instance = (T)this;
 	}
 
+	/// <summary>A level unloading leaves its current state, as a state change would.</summary>
 	protected virtual void OnDestroy()
 	{
+		if (_curStateHandler != null)
+		{
+			_curStateHandler.leaveState();
+		}
 		if (_instance == this)
 		{
 			_instance = null;
