@@ -57,6 +57,7 @@ public class GameStart : MonoBehaviour
 			gui.AddComponent<GUITutorStateHandler>();
 			gui.AddComponent<GUIPopupCardStateHandler>();
 			gui.AddComponent<GUIPopupSettingStateHandler>();
+			gui.AddComponent<GUIPopupSortStateHandler>();
 			break;
 		case END_STAGE_LEVEL:
 			gui.AddComponent<GUIEndStageEventHandler>();

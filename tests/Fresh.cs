@@ -58,3 +58,20 @@ public abstract class Fresh : IDisposable
         EngineLoop.Frame();
     }
 }
+
+/// <summary>Helpers of the camp level.</summary>
+public abstract class FreshCamp : Fresh
+{
+    /// <summary>From a new start through offline registration into the camp.</summary>
+    protected static void StartToCamp()
+    {
+        StartToLogin();
+        GUIDraw field = GUI.lastFrame.First(d => d.kind == "textfield");
+        GUI.Tap(field.rect.x + 1, field.rect.y + 1);
+        EngineLoop.Frame();
+        GUI.Type("Tester");
+        EngineLoop.Run(0.1f);
+        Tap("btnRegisterNickname");
+        EngineLoop.Run(3);
+    }
+}
