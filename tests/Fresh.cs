@@ -62,10 +62,12 @@ public abstract class Fresh : IDisposable
 /// <summary>Helpers of the camp level.</summary>
 public abstract class FreshCamp : Fresh
 {
-    /// <summary>From a new start through offline registration into the camp.</summary>
-    protected static void StartToCamp()
+    /// <summary>From a new start through offline registration into the camp; tutorDone: the save has
+    /// finished the tutorial, so no lesson freezes the camp.</summary>
+    protected static void StartToCamp(bool tutorDone = false)
     {
         StartToLogin();
+        if (tutorDone) Array.Fill(Inventory.mainInstance.tutorFlags, true);
         GUIDraw field = GUI.lastFrame.First(d => d.kind == "textfield");
         GUI.Tap(field.rect.x + 1, field.rect.y + 1);
         EngineLoop.Frame();

@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The stage selection screen, opened in the camp as the host's open does.</summary>
+public class StageScreenTests : FreshCamp
+{
+    readonly List<string> log = new List<string>();
+    readonly System.Action<string> logWas = Debug.logHandler;
+
+    public override void Dispose()
+    {
+        Debug.logHandler = logWas;
+        base.Dispose();
+    }
+
+    void Open(GUIStateHandler.EnterStateParam param = null)
+    {
+        Debug.logHandler = log.Add;
+        GUIStateHandler scene = GUIMain.Instance._sceneHandler;
+        scene.updateState(GUIStateHandler.attachComponentTo<GUIZhengTaoStageOldStateHandler>(scene.gameObject),
+            param ?? new GUIStateHandler.EnterStateStringParam { _stringParam = "progressStage" });
+        EngineLoop.Frame();
+    }
+
+    static bool Button(string name) => GUI.lastFrame.Any(d => d.kind == "button" && d.text == name);
+
+    [Fact]
+    public void OpeningOnANewSaveSelectsChapterOnesFirstStage()
+    {
+        StartToCamp(true);
+        Open();
+        Assert.NotNull(Drawn("Village Gate"));
+        Assert.NotNull(Drawn("map401"));
+        Assert.NotNull(Drawn("Reward: 500 cash"));
+        Assert.True(Button("btnStart") && Button("btnRight") && !Button("btnLeft"));
+    }
+
+    [Fact]
+    public void LeftAndRightStepThroughTheChapterHidingTheArrowsAtTheEnds()
+    {
+        StartToCamp(true);
+        Open();
+        for (int i = 0; i < 3; i++) Tap("btnRight");
+        Assert.NotNull(Drawn("Fortress"));
+        Assert.False(Button("btnRight"));
+        Tap("btnLeft");
+        Assert.NotNull(Drawn("River Crossing"));
+        Assert.True(Button("btnLeft") && Button("btnRight"));
+    }
+
+    [Fact]
+    public void ALockedStageShowsTheLockAndCannotStart()
+    {
+        StartToCamp(true);
+        Open();
+        Tap("btnRight");
+        Assert.NotNull(Drawn("mapLock"));
+        Tap("btnStart");
+        Assert.Equal(GameStart.CAMP_LEVEL, Application.loadedLevelName);
+        Assert.Equal(60, Inventory.mainInstance.battleEnergy);
+    }
+
+    [Fact]
+    public void StartingAnOpenStageOfflinePaysSavesAndLoadsItsLevel()
+    {
+        StartToCamp(true);
+        Open();
+        Tap("btnStart");
+        Assert.Equal("Rfo_stage_1_1", Application.loadedLevelName);
+        Assert.Contains("battleEnergy=55", PlayerPrefs.GetString(Inventory.SAVE_KEY));
+        Assert.True(Shows("Entering the stage..."));
+    }
+
+    [Fact]
+    public void OnlineTheStartIsSentToTheGameServerAndNothingIsPaidYet()
+    {
+        StartToCamp(true);
+        GameConfig.OnlineMode = true;
+        Open();
+        Tap("btnStart");
+        Assert.Contains("[log] send GameStartStageCmd", log);
+        Assert.Equal(GameStart.CAMP_LEVEL, Application.loadedLevelName);
+        Assert.Equal(60, Inventory.mainInstance.battleEnergy);
+    }
+
+    [Fact]
+    public void TheFriendsPanelListsTheGameCenterRanksAsTheCodeSortsThem()
+    {
+        File.WriteAllLines(Path.Combine(dataDir, "GameCenter360Friends.txt"), new[] { "q1 Ann 300", "q2 Bob 500", "q3 Cid 100" });
+        GameConfig.ENABLE_360_GAMECENTER = true;
+        StartToCamp(true);
+        Open();
+        EngineLoop.Frame();
+        string[] labels = GUI.lastFrame.Where(d => d.kind == "label").Select(d => d.text).ToArray();
+        Assert.Equal(new[] { "3", "100", "Cid", "2", "300", "Ann", "1", "500", "Bob" }, labels.SkipWhile(t => t != "3").Take(9));
+        Assert.Equal(330, Drawn("Best time").rect.y);
+    }
+
+    [Fact]
+    public void WithTheLoadingSceneTheCampAndTheStageLoadThroughTheLoadingPage()
+    {
+        GameConfig.EnableLoadingScene = true;
+        StartToCamp(true);
+        Assert.Equal(GameStart.CAMP_LEVEL, Application.loadedLevelName);
+        Inventory.mainInstance.stageProgressArray.Add(new StageProgress { stageId = 401, playCount = 1, winCount = 1 });
+        Open(new GUIStateHandler.EnterStateChapterParam { _chapterNameId = 1 });
+        Tap("btnRight");
+        Rect start = Drawn("btnStart").rect;
+        GUI.Tap(start.x + 1, start.y + 1);
+        EngineLoop.Frame();
+        Assert.Equal(GUILoadindPageEventHandler.LEVEL_NAME, Application.loadedLevelName);
+        EngineLoop.Run(0.1f);
+        Assert.Equal("Rfo_stage_1_2", Application.loadedLevelName);
+        Assert.Contains("[log] level added: Rfo_wave_1_2", log);
+    }
+
+    [Fact]
+    public void AChaptersLastPlayedStageShowsItsBestTimeAndReplayReward()
+    {
+        StartToCamp(true);
+        Inventory.mainInstance.stageProgressArray.Add(new StageProgress { stageId = 402, playCount = 2, winCount = 1, bestClearTime = 3725 });
+        Open(new GUIStateHandler.EnterStateChapterParam { _chapterNameId = 1 });
+        Assert.NotNull(Drawn("Bandit Camp"));
+        Assert.NotNull(Drawn("1:02:05"));
+        Assert.NotNull(Drawn("Reward: 120 cash"));
+    }
+}
