@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The connection to the game server: sends commands and raises the events of their answers.
+/// The connection to the game server (stubs/GameServer.cs): sends commands and raises the events of
+/// their answers; an entered login loads the camp level.
 /// </summary>
 public class GameConnectionEvent : MonoBehaviour
 {
@@ -33,5 +34,38 @@ public class GameConnectionEvent : MonoBehaviour
 	public void excuteCmd(GameConnectionCmd cmd)
 	{
 		Debug.Log("send " + cmd.GetType().Name);
+		if (cmd is GameConnectionLoginCmd)
+		{
+			GameServer.login(((GameConnectionLoginCmd)cmd)._bypassId, loginEntered);
+		}
+		else if (cmd is GameSetTutorFlagCmd)
+		{
+			GameServer.setTutorFlag(((GameSetTutorFlagCmd)cmd)._tutorLesson.ToString());
+		}
+		else if (cmd is GameStartStageCmd)
+		{
+			GameStartStageCmd startStageCmd = (GameStartStageCmd)cmd;
+			GameServer.startStage(startStageCmd._stageInfoId, startStageCmd._backingPlayerId, startStageResult);
+		}
+	}
+
+	void loginEntered()
+	{
+		if (GameConfig.EnableLoadingScene)
+		{
+			GUILoadindPageEventHandler.helpLoadCampLevel(GameStart.CAMP_LEVEL);
+		}
+		else
+		{
+			Application.LoadLevel(GameStart.CAMP_LEVEL);
+		}
+	}
+
+	void startStageResult(bool result, int stageInfoId, long stageRecordId)
+	{
+		if (startStageEvent != null)
+		{
+			startStageEvent(result, stageInfoId, stageRecordId);
+		}
 	}
 }

@@ -247,6 +247,8 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 			GUIPopupStateHandler.Instance.addPopup(popupInfo);
 			GUIStateHandler stateHandler = GUIStateHandler.attachComponentTo<GUILoginStateHandler>(gameObject);
 			GUIStartPageEventHandler.Instance.updateState(stateHandler);
+			_loginGroup._visible = true;
+			_loginSetNickNameGroup._visible = false;
 			_showPassword = true;
 			return;
 		}
