@@ -61,6 +61,23 @@ public class OnlineLoginTests : Fresh
     }
 
     [Fact]
+    public void GameServerRecordsTheLessonAndAnswersStageStartsWithNewRecordIds()
+    {
+        StartToLogin();
+        Login("alice", "secret");
+        List<(bool, int, long)> started = new List<(bool, int, long)>();
+        GameConnectionEvent.Instance.startStageEvent += (result, stageId, recordId) => started.Add((result, stageId, recordId));
+        GameConnectionEvent.Instance.excuteCmd(new GameSetTutorFlagCmd { _tutorLesson = Inventory.TutorLesson.GUI_START_BATTLE_1 });
+        GameConnectionEvent.Instance.excuteCmd(new GameStartStageCmd { _stageInfoId = 101, _backingPlayerId = "0" });
+        GameConnectionEvent.Instance.excuteCmd(new GameStartStageCmd { _stageInfoId = 102, _backingPlayerId = "0" });
+        Assert.Empty(started);
+        EngineLoop.Frame();
+        Assert.Equal(new[] { (true, 101), (true, 102) }, started.Select(s => (s.Item1, s.Item2)));
+        Assert.True(started[1].Item3 > started[0].Item3 && started[0].Item3 > 0);
+        Assert.Contains("1 tutor GUI_START_BATTLE_1", File.ReadAllLines(Path.Combine(dataDir, "gameserver.txt")));
+    }
+
+    [Fact]
     public void WrongPasswordAndUnknownAccountShowTheirPopups()
     {
         StartToLogin();
