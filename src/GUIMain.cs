@@ -187,10 +187,7 @@ public class GUIMain : MonoBehaviour
 	public void helpDrawTextureVibrate(Rect rect, Texture2D texture)
 	{
 		rect.x += Mathf.Sin(Time.time * 40f) * 2f;
-		if (GUI.Button(rect, texture, GUIStyle.none))
-		{
-			onButtonPressed(_drawingGroup, 0, _drawingComponent);
-		}
+		GUI.DrawTexture(rect, texture);
 	}
 
 	public void drawNormalButton(GUIComponentGroup group, int listItemIndex, GUIComponent component)
@@ -261,9 +258,6 @@ public class GUIMain : MonoBehaviour
 	{
 		GUIStateHandler.attachComponentTo<GUICashGoldChangeStateHandler>(gameObject).display(false, popupPlace, openBtn);
 	}
-
-	GUIComponentGroup _drawingGroup;
-	GUIComponent _drawingComponent;
 
 	void OnGUI()
 	{
@@ -343,8 +337,6 @@ public class GUIMain : MonoBehaviour
 						continue;
 					}
 					_drawingHandler = inputHandler;
-					_drawingGroup = group;
-					_drawingComponent = component;
 					if (subHandler != null && subHandler.onDummyDrawComponent(group, i, component))
 					{
 						continue;

@@ -20,7 +20,7 @@ public class GUIShangChengStateHandler : GUIStateHandler
 	public static void noticeItemmallResult(bool result, GameItemmallData.Data data)
 	{
 		string tips = result
-			? string.Format(TextResLang.get(GameConfig.TextResGroupEnum.Popup, 51), TextResLang.get(GameConfig.TextResGroupEnum.Attribute, 9), data._addGoldcoin)
+			? string.Format(TextResLang.get(GameConfig.TextResGroupEnum.Popup, 51), TextResLang.get(GameConfig.TextResGroupEnum.Attribute, 9), data.getGoldcoinGain())
 			: TextResLang.get(GameConfig.TextResGroupEnum.Popup, 1);
 		GUIPopupStateHandler.Instance.addPopup(PopupInfo.Create(null, "itemmall", tips, PopupType.MANUAL_CANCEL, PopupButtonType.OK));
 	}

@@ -68,8 +68,7 @@ public class OfflineManager : MonoBehaviour
 		if (data != null)
 		{
 			Inventory inventory = Inventory.mainInstance;
-			int gain = data._addGoldcoin * (data._enableDoubleGain > 0 ? 2 : 1) + data._giveQty3;
-			inventory.addQuantityResource(Inventory.QuantityResourceEnum.GOLDCOIN, gain);
+			inventory.addQuantityResource(Inventory.QuantityResourceEnum.GOLDCOIN, data.getGoldcoinGain());
 			inventory.purchasedProductArray.Add(productIdentifier);
 			inventory.saveGame();
 		}
