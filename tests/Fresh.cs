@@ -57,4 +57,31 @@ public abstract class Fresh : IDisposable
         EngineLoop.Frame();
         EngineLoop.Frame();
     }
+
+    /// <summary>Types the nickname into the login screen's field and taps the register button.</summary>
+    protected static void Register(string nickname)
+    {
+        GUIDraw field = GUI.lastFrame.First(d => d.kind == "textfield");
+        GUI.Tap(field.rect.x + 1, field.rect.y + 1);
+        EngineLoop.Frame();
+        GUI.Type(nickname);
+        EngineLoop.Run(0.1f);
+        Tap("btnRegisterNickname");
+    }
+
+    /// <summary>From a new start through the offline registration to the camp, its "login" popup gone.</summary>
+    protected static void StartToCamp(string nickname = "Hero")
+    {
+        StartToLogin();
+        Register(nickname);
+        EngineLoop.Run(2.5f);
+    }
+
+    /// <summary>A new run of the program: a fresh engine, the saved files read again, no player loaded.</summary>
+    protected static void NewRun()
+    {
+        EngineLoop.Reset();
+        PlayerPrefs.Reload();
+        Inventory.mainInstance = null;
+    }
 }
