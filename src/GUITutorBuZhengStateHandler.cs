@@ -1,6 +1,9 @@
 /// <summary>
-/// Tutor lesson.
+/// Tutor lesson: the battle lineup, in the camp.
 /// </summary>
-public class GUITutorBuZhengStateHandler : GUIStateHandler
+public class GUITutorBuZhengStateHandler : GUITutorLessonStateHandler
 {
+	public GUITutorBuZhengStateHandler() : base(GUITutorStateHandler.TutorFlag.GUI_BU_ZHENG)
+	{
+	}
 }

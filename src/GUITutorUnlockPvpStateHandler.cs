@@ -1,6 +1,9 @@
 /// <summary>
-/// Tutor lesson.
+/// Tutor lesson: versus unlocked, in the camp.
 /// </summary>
-public class GUITutorUnlockPvpStateHandler : GUIStateHandler
+public class GUITutorUnlockPvpStateHandler : GUITutorLessonStateHandler
 {
+	public GUITutorUnlockPvpStateHandler() : base(GUITutorStateHandler.TutorFlag.UNLOCK_PVP)
+	{
+	}
 }

@@ -1,6 +1,9 @@
 /// <summary>
-/// Tutor lesson.
+/// Tutor lesson: the world boss unlocked, in the camp.
 /// </summary>
-public class GUITutorUnlockWorldBossStateHandler : GUIStateHandler
+public class GUITutorUnlockWorldBossStateHandler : GUITutorLessonStateHandler
 {
+	public GUITutorUnlockWorldBossStateHandler() : base(GUITutorStateHandler.TutorFlag.UNLOCK_WORLDBOSS)
+	{
+	}
 }

@@ -20,6 +20,7 @@ public class GameConfig
 		Rare,
 		WeaponType,
 		ItemType,
+		Tutor,
 	}
 
 	public enum BuildTarget

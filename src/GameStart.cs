@@ -68,6 +68,12 @@ public class GameStart : MonoBehaviour
 			break;
 		default:
 			Debug.Log("level " + levelName + ": nothing of it is part of this code");
+			// The battle of the stage being played is not part of this code: its level ends the
+			// stage at once.
+			if (Inventory.mainInstance != null && Inventory.mainInstance.battleStageInfo != null && Inventory.mainInstance.battleStageInfo.levelName == levelName)
+			{
+				Application.LoadLevel(END_STAGE_LEVEL);
+			}
 			break;
 		}
 	}
