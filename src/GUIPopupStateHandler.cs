@@ -80,7 +80,17 @@ public class GUIPopupStateHandler : GUISingleStateHandler<GUIPopupStateHandler>
 		PopupInfo popup = _popups[0];
 		string name = component._name;
 		bool twoButtons = popup._btnType1 != PopupButtonType.NONE && popup._btnType2 != PopupButtonType.NONE;
-		if (name == "tips")
+		if (name == "popupBg")
+		{
+			GUI.DrawTexture(component._rect, component._texture2DList[0]);
+			// A MANUAL_CANCEL popup without buttons is cancelled by a tap on it.
+			bool noButton = popup._btnType1 == PopupButtonType.NONE && popup._btnType2 == PopupButtonType.NONE && !popup._displayBtnClose;
+			if (noButton && ((int)popup._popupType & (int)PopupType.MANUAL_CANCEL) != 0 && GUIMain.Instance.drawDummyButton(component._rect))
+			{
+				removeAt(0);
+			}
+		}
+		else if (name == "tips")
 		{
 			GUI.Label(component._rect, popup._tips, GUIMain._middleCenterLabel);
 		}
@@ -121,8 +131,7 @@ public class GUIPopupStateHandler : GUISingleStateHandler<GUIPopupStateHandler>
 		PopupInfo popup = _popups[0];
 		if (popup._handler == null || popup._handler.onPopupButtonPressed(popup._popupId, buttonType))
 		{
-			_popups.Remove(popup);
-			_shownTime = Time.time;
+			removeAt(0);
 		}
 	}
 }

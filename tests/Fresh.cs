@@ -69,10 +69,12 @@ public abstract class Fresh : IDisposable
         Tap("btnRegisterNickname");
     }
 
-    /// <summary>From a new start through the offline registration to the camp, its "login" popup gone.</summary>
-    protected static void StartToCamp(string nickname = "Hero")
+    /// <summary>From a new start through the offline registration to the camp, its "login" popup gone;
+    /// tutorDone: the save has finished the tutorial, so no lesson freezes the camp.</summary>
+    protected static void StartToCamp(string nickname = "Hero", bool tutorDone = false)
     {
         StartToLogin();
+        if (tutorDone) Array.Fill(Inventory.mainInstance.tutorFlags, true);
         Register(nickname);
         EngineLoop.Run(2.5f);
     }
@@ -83,24 +85,5 @@ public abstract class Fresh : IDisposable
         EngineLoop.Reset();
         PlayerPrefs.Reload();
         Inventory.mainInstance = null;
-    }
-}
-
-/// <summary>Helpers of the camp level.</summary>
-public abstract class FreshCamp : Fresh
-{
-    /// <summary>From a new start through offline registration into the camp; tutorDone: the save has
-    /// finished the tutorial, so no lesson freezes the camp.</summary>
-    protected static void StartToCamp(bool tutorDone = false)
-    {
-        StartToLogin();
-        if (tutorDone) Array.Fill(Inventory.mainInstance.tutorFlags, true);
-        GUIDraw field = GUI.lastFrame.First(d => d.kind == "textfield");
-        GUI.Tap(field.rect.x + 1, field.rect.y + 1);
-        EngineLoop.Frame();
-        GUI.Type("Tester");
-        EngineLoop.Run(0.1f);
-        Tap("btnRegisterNickname");
-        EngineLoop.Run(3);
     }
 }

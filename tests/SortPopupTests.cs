@@ -5,7 +5,7 @@ using Xunit;
 using Filter = GUIPopupSortStateHandler.FilterMethod;
 
 /// <summary>The sort popup shown in the camp over the player's characters, supporters and items.</summary>
-public class SortPopupTests : FreshCamp
+public class SortPopupTests : Fresh
 {
     readonly List<ItemCharSupporterInfo> input = new List<ItemCharSupporterInfo>();
     List<ItemCharSupporterInfo> got;

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The stage selection screen, opened in the camp as the host's open does.</summary>
-public class StageScreenTests : FreshCamp
+public class StageScreenTests : Fresh
 {
     readonly List<string> log = new List<string>();
     readonly System.Action<string> logWas = Debug.logHandler;
@@ -30,7 +30,7 @@ public class StageScreenTests : FreshCamp
     [Fact]
     public void OpeningOnANewSaveSelectsChapterOnesFirstStage()
     {
-        StartToCamp(true);
+        StartToCamp(tutorDone: true);
         Open();
         Assert.NotNull(Drawn("Village Gate"));
         Assert.NotNull(Drawn("map401"));
@@ -41,7 +41,7 @@ public class StageScreenTests : FreshCamp
     [Fact]
     public void LeftAndRightStepThroughTheChapterHidingTheArrowsAtTheEnds()
     {
-        StartToCamp(true);
+        StartToCamp(tutorDone: true);
         Open();
         for (int i = 0; i < 3; i++) Tap("btnRight");
         Assert.NotNull(Drawn("Fortress"));
@@ -54,7 +54,7 @@ public class StageScreenTests : FreshCamp
     [Fact]
     public void ALockedStageShowsTheLockAndCannotStart()
     {
-        StartToCamp(true);
+        StartToCamp(tutorDone: true);
         Open();
         Tap("btnRight");
         Assert.NotNull(Drawn("mapLock"));
@@ -66,10 +66,10 @@ public class StageScreenTests : FreshCamp
     [Fact]
     public void StartingAnOpenStageOfflinePaysSavesAndLoadsItsLevel()
     {
-        StartToCamp(true);
+        StartToCamp(tutorDone: true);
         Open();
         Tap("btnStart");
-        Assert.Equal("Rfo_stage_1_1", Application.loadedLevelName);
+        Assert.Contains("[log] level Rfo_stage_1_1: nothing of it is part of this code", log);
         Assert.Contains("battleEnergy=55", PlayerPrefs.GetString(Inventory.SAVE_KEY));
         Assert.True(Shows("Entering the stage..."));
     }
@@ -77,7 +77,7 @@ public class StageScreenTests : FreshCamp
     [Fact]
     public void OnlineTheStartIsSentToTheGameServerAndNothingIsPaidYet()
     {
-        StartToCamp(true);
+        StartToCamp(tutorDone: true);
         GameConfig.OnlineMode = true;
         Open();
         Tap("btnStart");
@@ -91,7 +91,7 @@ public class StageScreenTests : FreshCamp
     {
         File.WriteAllLines(Path.Combine(dataDir, "GameCenter360Friends.txt"), new[] { "q1 Ann 300", "q2 Bob 500", "q3 Cid 100" });
         GameConfig.ENABLE_360_GAMECENTER = true;
-        StartToCamp(true);
+        StartToCamp(tutorDone: true);
         Open();
         EngineLoop.Frame();
         string[] labels = GUI.lastFrame.Where(d => d.kind == "label").Select(d => d.text).ToArray();
@@ -103,7 +103,7 @@ public class StageScreenTests : FreshCamp
     public void WithTheLoadingSceneTheCampAndTheStageLoadThroughTheLoadingPage()
     {
         GameConfig.EnableLoadingScene = true;
-        StartToCamp(true);
+        StartToCamp(tutorDone: true);
         Assert.Equal(GameStart.CAMP_LEVEL, Application.loadedLevelName);
         Inventory.mainInstance.stageProgressArray.Add(new StageProgress { stageId = 401, playCount = 1, winCount = 1 });
         Open(new GUIStateHandler.EnterStateChapterParam { _chapterNameId = 1 });
@@ -113,14 +113,14 @@ public class StageScreenTests : FreshCamp
         EngineLoop.Frame();
         Assert.Equal(GUILoadindPageEventHandler.LEVEL_NAME, Application.loadedLevelName);
         EngineLoop.Run(0.1f);
-        Assert.Equal("Rfo_stage_1_2", Application.loadedLevelName);
+        Assert.Contains("[log] level Rfo_stage_1_2: nothing of it is part of this code", log);
         Assert.Contains("[log] level added: Rfo_wave_1_2", log);
     }
 
     [Fact]
     public void AChaptersLastPlayedStageShowsItsBestTimeAndReplayReward()
     {
-        StartToCamp(true);
+        StartToCamp(tutorDone: true);
         Inventory.mainInstance.stageProgressArray.Add(new StageProgress { stageId = 402, playCount = 2, winCount = 1, bestClearTime = 3725 });
         Open(new GUIStateHandler.EnterStateChapterParam { _chapterNameId = 1 });
         Assert.NotNull(Drawn("Bandit Camp"));
