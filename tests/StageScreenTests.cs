@@ -75,13 +75,16 @@ public class StageScreenTests : Fresh
     }
 
     [Fact]
-    public void OnlineTheStartIsSentToTheGameServerAndNothingIsPaidYet()
+    public void OnlineTheStartGoesThroughTheGameServerAndNothingIsPaid()
     {
         StartToCamp(tutorDone: true);
         GameConfig.OnlineMode = true;
+        GameConnectionEvent.Instance.excuteCmd(new GameConnectionLoginCmd { _bypassId = 7 });
+        EngineLoop.Run(0.2f);
         Open();
         Tap("btnStart");
-        Assert.Contains("[log] send GameStartStageCmd", log);
+        Assert.Contains("7 stage 401 backing 0 record", File.ReadAllText(Path.Combine(dataDir, "gameserver.txt")));
+        Assert.True(Shows("Entering the stage..."));
         Assert.Equal(GameStart.CAMP_LEVEL, Application.loadedLevelName);
         Assert.Equal(60, Inventory.mainInstance.battleEnergy);
     }
