@@ -72,6 +72,11 @@ public class GUIPopupStateHandler : GUISingleStateHandler<GUIPopupStateHandler>
 
 	public override bool onDummyDrawComponent(GUIMain.GUIComponentGroup componentGroup, int listItemIndex, GUIMain.GUIComponent component)
 	{
+		// A press earlier in this frame may have closed the last popup.
+		if (_popups.Count == 0)
+		{
+			return true;
+		}
 		PopupInfo popup = _popups[0];
 		string name = component._name;
 		bool twoButtons = popup._btnType1 != PopupButtonType.NONE && popup._btnType2 != PopupButtonType.NONE;

@@ -285,8 +285,8 @@ public class GUICompoundStateHandler: GUIStateHandler
 				// Moves the tab highlight 171 px per mode, so CHAR is at 0 and ITEM at 171.
 				rect.x += (int)_selectedMode * 171;
 				GUI.DrawTexture(rect, component._texture2DList[0]);
+				return true;
 			}
-			return true;
 		}
 		else if (componentGroupName == "qiangFaMenuBtn")
 		{
