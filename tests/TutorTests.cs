@@ -71,6 +71,25 @@ public class TutorTests : Fresh
     }
 
     [Fact]
+    public void TheCompoundLessonOpensTheCompoundScreenOnItsMaterial()
+    {
+        StartToLogin();
+        Register("Hero");
+        Inventory inventory = Inventory.mainInstance;
+        inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_START_BATTLE_1] = true;
+        inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_START_BATTLE_2] = true;
+        inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_BU_ZHENG] = true;
+        OfflineManager.Instance.addItemCharSupporter("item", 4205, 0, 10);
+        EngineLoop.Run(2.5f);
+        Assert.IsType<GUITutorCompoundStateHandler>(Lesson);
+        Assert.IsType<GUICompoundStateHandler>(GUIMainEventHandler.Instance.CurStateHandler);
+        Tap("OK");
+        Assert.NotNull(Drawn("10/10"));
+        Tap("btnOK");
+        Assert.True(inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_COMPOUND]);
+    }
+
+    [Fact]
     public void FinishedLessonsStayFinishedInANewRun()
     {
         StartToCamp();
