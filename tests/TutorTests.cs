@@ -15,6 +15,20 @@ public class TutorTests : Fresh
 
     static GUIStateHandler Lesson => GUITutorStateHandler.Instance.CurStateHandler;
 
+    /// <summary>A new player in the camp whose lessons before the compound one are finished.</summary>
+    static Inventory CampBeforeTheCompoundLesson(int materialQty)
+    {
+        StartToLogin();
+        Register("Hero");
+        Inventory inventory = Inventory.mainInstance;
+        inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_START_BATTLE_1] = true;
+        inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_START_BATTLE_2] = true;
+        inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_BU_ZHENG] = true;
+        OfflineManager.Instance.addItemCharSupporter("item", 4205, 0, materialQty);
+        EngineLoop.Run(2.5f);
+        return inventory;
+    }
+
     [Fact]
     public void ANewPlayerInTheCampGetsTheFirstLessonItsOkIsSavedAndTheSecondFollows()
     {
@@ -54,14 +68,7 @@ public class TutorTests : Fresh
     [Fact]
     public void CompoundWaitsForTenOfItsMaterialAndVersusForItsFlag()
     {
-        StartToLogin();
-        Register("Hero");
-        Inventory inventory = Inventory.mainInstance;
-        inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_START_BATTLE_1] = true;
-        inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_START_BATTLE_2] = true;
-        inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_BU_ZHENG] = true;
-        OfflineManager.Instance.addItemCharSupporter("item", 4205, 0, 9);
-        EngineLoop.Run(2.5f);
+        Inventory inventory = CampBeforeTheCompoundLesson(9);
         Assert.Null(Lesson);
         Assert.False(GUIMain.Instance._freezeGUI);
         inventory.bitFlagArray[10] = 1;
@@ -73,14 +80,7 @@ public class TutorTests : Fresh
     [Fact]
     public void TheCompoundLessonOpensTheCompoundScreenOnItsMaterial()
     {
-        StartToLogin();
-        Register("Hero");
-        Inventory inventory = Inventory.mainInstance;
-        inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_START_BATTLE_1] = true;
-        inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_START_BATTLE_2] = true;
-        inventory.tutorFlags[(int)Inventory.TutorLesson.GUI_BU_ZHENG] = true;
-        OfflineManager.Instance.addItemCharSupporter("item", 4205, 0, 10);
-        EngineLoop.Run(2.5f);
+        Inventory inventory = CampBeforeTheCompoundLesson(10);
         Assert.IsType<GUITutorCompoundStateHandler>(Lesson);
         Assert.IsType<GUICompoundStateHandler>(GUIMainEventHandler.Instance.CurStateHandler);
         Tap("OK");
