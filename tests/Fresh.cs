@@ -57,4 +57,30 @@ public abstract class Fresh : IDisposable
         EngineLoop.Frame();
         EngineLoop.Frame();
     }
+
+    /// <summary>Runs frames, giving the game's threads a little real time, until done() or the timeout.</summary>
+    protected static bool RunUntil(Func<bool> done, float seconds = 10)
+    {
+        for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameTime)
+        {
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(2);
+        }
+        return done();
+    }
+
+    /// <summary>The codec's wave of a code with that length value.</summary>
+    protected static float[] CodeWave(ulong code, int len)
+    {
+        Assert.Equal(1, UltraSonicAndroid.SendSonicCode(code, len));
+        System.Collections.Generic.List<float> wave = new System.Collections.Generic.List<float>();
+        IntPtr chunk = IntPtr.Zero;
+        for (int n; (n = UltraSonicAndroid.GetCodeWave(ref chunk, 1411)) > 0;)
+        {
+            float[] samples = new float[n];
+            System.Runtime.InteropServices.Marshal.Copy(chunk, samples, 0, n);
+            wave.AddRange(samples);
+        }
+        return wave.ToArray();
+    }
 }

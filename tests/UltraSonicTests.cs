@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -10,17 +8,6 @@ using Xunit;
 /// <summary>Sound codes: the codec stand-in, the speaker and microphone, UltraSonic's send and receive.</summary>
 public class UltraSonicTests : Fresh
 {
-    // Runs frames, giving the game's threads a little real time, until done() or the timeout.
-    static bool RunUntil(Func<bool> done, float seconds = 10)
-    {
-        for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameTime)
-        {
-            EngineLoop.Frame();
-            Thread.Sleep(2);
-        }
-        return done();
-    }
-
     // Waits until the receive thread has let go of the microphone (and cleared itself, just after).
     static void Released()
     {
@@ -78,17 +65,9 @@ public class UltraSonicTests : Fresh
     public void CodecWaveDecodesToItsCodeAndLength(ulong code, int len)
     {
         Assert.Equal(0, UltraSonicAndroid.SendSonicCode(code, 19));
-        Assert.Equal(1, UltraSonicAndroid.SendSonicCode(code, len));
-        List<float> wave = new List<float>();
-        IntPtr chunk = IntPtr.Zero;
-        for (int n; (n = UltraSonicAndroid.GetCodeWave(ref chunk, 1411)) > 0;)
-        {
-            float[] samples = new float[n];
-            Marshal.Copy(chunk, samples, 0, n);
-            wave.AddRange(samples);
-        }
-        Assert.InRange(wave.Count, 1, 52207);
-        Assert.Equal((code, len), Receive(wave.ToArray(), (int)(code % 30011)));
+        float[] wave = CodeWave(code, len);
+        Assert.InRange(wave.Length, 1, 52207);
+        Assert.Equal((code, len), Receive(wave, (int)(code % 30011)));
     }
 
     [Fact]

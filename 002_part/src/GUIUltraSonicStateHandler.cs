@@ -312,7 +312,6 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
             GUI.DrawTexture(rect, texture);
             return true;
          }
-         return true;
 	  } else if(groupName == "ultrasonic4") {
          if(buttonName == "icon") {
              int numCols = 9;
@@ -561,6 +560,7 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
 
       float curTime = Time.time;
       // 等請求傳送後0.48秒才開始等待接收訊號
+      Invoke("startReceive", 0.48f);
       yield return new WaitForSeconds(0.48f);
 
       // 最多等4秒，讓對方回應。
@@ -584,6 +584,7 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
          yield return new WaitForSeconds(0.5f);
 
          UltraSonic.send(VERIFY_CODE);
+         Invoke("startReceive", 0.48f);
       }
       _sendingState = 0;
       _receivedMoney = 0;
