@@ -59,7 +59,12 @@ static class Program
                 EngineLoop.Run(2 * EngineLoop.FrameTime);
                 break;
             case "wait":
-                EngineLoop.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                // A little real time each frame lets the game's own threads (the microphone's decoder) keep up.
+                for (float t = float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture); t > 1e-4f; t -= EngineLoop.FrameTime)
+                {
+                    EngineLoop.Frame();
+                    System.Threading.Thread.Sleep(2);
+                }
                 break;
             case "open":
                 Open(args[0], args.Length > 1 ? args[1] : null);
@@ -68,6 +73,9 @@ static class Program
             case "twist":
                 GameObject.Find("FingerGesturesTwistController").GetComponent<TwistController>().Twist(int.Parse(args[0]), float.Parse(args[1]));
                 EngineLoop.Frame();
+                break;
+            case "mic":
+                Microphone.Hear(arg);
                 break;
             case "quit":
                 return false;
