@@ -63,7 +63,7 @@ static class Program
                 for (float t = float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture); t > 1e-4f; t -= EngineLoop.FrameTime)
                 {
                     EngineLoop.Frame();
-                    System.Threading.Thread.Sleep(2);
+                    System.Threading.Thread.Sleep(10);
                 }
                 break;
             case "open":
