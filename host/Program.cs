@@ -54,6 +54,11 @@ static class Program
                 Console.WriteLine(GUI.lastTapTaken == null ? "  the tap hit nothing" : "  tap: " + GUI.lastTapTaken);
                 EngineLoop.Frame();
                 break;
+            case "drag":
+                GUI.Drag(float.Parse(args[0]), float.Parse(args[1]), float.Parse(args[2]), float.Parse(args[3]));
+                EngineLoop.Frame();
+                EngineLoop.Frame();
+                break;
             case "type":
                 GUI.Type(arg);
                 EngineLoop.Run(2 * EngineLoop.FrameTime);
@@ -80,7 +85,7 @@ static class Program
             case "quit":
                 return false;
             default:
-                Console.WriteLine("  unknown command; commands: screen, click X Y, type TEXT, wait SECONDS, open HANDLER [PARAM], twist MATCH DEGREES, mic FILE.wav, quit");
+                Console.WriteLine("  unknown command; commands: screen, click X Y, drag X Y DX DY, type TEXT, wait SECONDS, open HANDLER [PARAM], twist MATCH DEGREES, mic FILE.wav, quit");
                 break;
         }
         return true;

@@ -246,7 +246,11 @@ public class GUIMain : MonoBehaviour
 		}
 		group._listItemDetail._scrolledX -= dx;
 		group._listItemDetail._scrolledY -= dy;
-		fixScrollPos(group, false);
+		// A group that is no list is a handler's scroll view; the handler clamps it.
+		if (group._isList)
+		{
+			fixScrollPos(group, false);
+		}
 	}
 
 	public void callBuyCashBox()
@@ -326,7 +330,7 @@ public class GUIMain : MonoBehaviour
 			int count = group._isList ? group._listItemDetail._curItemCount : 1;
 			if (group._isList)
 			{
-				GUI.BeginGroup(new Rect(-group._listItemDetail._scrolledX, -group._listItemDetail._scrolledY, 0, 0));
+				GUI.BeginGroup(new Rect(-group._listItemDetail._scrolledX, -group._listItemDetail._scrolledY, group._groupRect.width + group._listItemDetail._scrolledX, group._groupRect.height + group._listItemDetail._scrolledY));
 			}
 			for (int i = 0; i < count; i++)
 			{
@@ -354,6 +358,12 @@ public class GUIMain : MonoBehaviour
 				GUI.EndGroup();
 			}
 			GUI.EndGroup();
+			// A drag over a group with a step (a list, or a handler's scroll view) scrolls it.
+			Event e = Event.current;
+			if (input && e.type == EventType.MouseDrag && (group._listItemDetail._nextItemDeltaX != 0 || group._listItemDetail._nextItemDeltaY != 0) && group._groupRect.Contains(e.mousePosition))
+			{
+				onScroll(group, e.delta.x, e.delta.y);
+			}
 		}
 		GUI.enabled = true;
 		_drawingHandler = null;

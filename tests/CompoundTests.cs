@@ -55,6 +55,25 @@ public class CompoundTests : Fresh
     }
 
     [Fact]
+    public void ADragScrollsTheRowsToTheLastWhoseCollectCompoundsIt()
+    {
+        OpenCompound(4206, 60, inv =>
+        {
+            Give(inv, 4207, 10); Give(inv, 4213, 30); Give(inv, 4215, 10);
+            inv.addChar(inv.charInfoRes.getCharInfo(1007), 1); inv.addChar(inv.charInfoRes.getCharInfo(1007), 1);
+            inv.addSupporter(inv.supporterInfoRes.getSupporterInfo(2002), 0);
+        });
+        Assert.Equal(5, GUI.lastFrame.Count(d => d.text == "collect"));
+        Assert.Null(Drawn("The Archer"));
+        GUI.Drag(800, 400, -400, 0);
+        EngineLoop.Frame();
+        EngineLoop.Frame();
+        Assert.Equal(750, Drawn("The Archer").rect.x);
+        Tap("collect", 4);
+        Assert.True(Shows("You got Quality 1 The Archer x1."));
+    }
+
+    [Fact]
     public void RowShortOfMaterialCannotBePressed()
     {
         Inventory inv = OpenCompound(4207, 9);

@@ -1,6 +1,8 @@
 // Stand-in for the engine's immediate-mode GUI (UnityEngine.GUI, GUIStyle). Nothing is rendered:
 // each frame's calls are recorded in a draw list with their screen rects, and a tap given to the
-// loop (Tap) or typed text (Type) is answered by the button or text field under it.
+// loop (Tap) or typed text (Type) is answered by the button or text field under it. A group clips:
+// what lies outside it is neither recorded nor tapped. A drag (Drag) comes to the next frame as
+// Event.current, as the engine hands a touch drag to the GUI.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,6 +37,17 @@ namespace UnityEngine
         public static GUIStyle none => new GUIStyle();
     }
 
+    public enum EventType { Repaint, MouseDrag }
+
+    /// <summary>The input event of this frame's GUI calls.</summary>
+    public class Event
+    {
+        public static Event current = new Event();
+        public EventType type;
+        public Vector2 mousePosition;
+        public Vector2 delta;
+    }
+
     /// <summary>One thing a frame drew, with its rect on the screen.</summary>
     public class GUIDraw
     {
@@ -51,7 +64,10 @@ namespace UnityEngine
         public static bool enabled = true;
 
         static readonly Stack<Vector2> _offsets = new Stack<Vector2>();
+        static readonly Stack<Rect> _clips = new Stack<Rect>();
         static Vector2 _offset;
+        static Rect _clip;
+        static Event _pendingDrag;
         static List<GUIDraw> _drawing = new List<GUIDraw>();
         static Vector2? _pendingTap, _tap;
         static string _pendingText;
@@ -67,15 +83,22 @@ namespace UnityEngine
         public static void Tap(float x, float y) => _pendingTap = new Vector2(x, y);
         /// <summary>The text field tapped last holds this text from the next frame on.</summary>
         public static void Type(string text) => _pendingText = text;
+        /// <summary>A drag from screen point x,y by dx,dy, seen by the next frame as Event.current.</summary>
+        public static void Drag(float x, float y, float dx, float dy) =>
+            _pendingDrag = new Event { type = EventType.MouseDrag, mousePosition = new Vector2(x, y), delta = new Vector2(dx, dy) };
 
         internal static void BeginFrame()
         {
             _tap = _pendingTap;
             _pendingTap = null;
             if (_tap != null) lastTapTaken = null;
+            Event.current = _pendingDrag ?? new Event();
+            _pendingDrag = null;
             _drawing = new List<GUIDraw>();
             _offsets.Clear();
+            _clips.Clear();
             _offset = Vector2.zero;
+            _clip = new Rect(0, 0, Screen.width, Screen.height);
             _fieldId = 0;
             matrix = Matrix4x4.identity;
             color = Color.white;
@@ -86,12 +109,14 @@ namespace UnityEngine
         {
             lastFrame = _drawing;
             _tap = null;
+            Event.current = new Event();
         }
 
         internal static void Reset()
         {
             _pendingTap = null;
             _pendingText = null;
+            _pendingDrag = null;
             _focusedField = -1;
             lastFrame = new List<GUIDraw>();
         }
@@ -102,10 +127,17 @@ namespace UnityEngine
             return new Rect(p.x, p.y, r.width * matrix.m00, r.height * matrix.m11);
         }
 
+        // The part of a screen rect inside the current clip; empty when none is.
+        static Rect Clip(Rect r)
+        {
+            float x = Math.Max(r.x, _clip.x), y = Math.Max(r.y, _clip.y);
+            return new Rect(x, y, Math.Max(0, Math.Min(r.xMax, _clip.xMax) - x), Math.Max(0, Math.Min(r.yMax, _clip.yMax) - y));
+        }
+
         static Rect Record(string kind, Rect position, string text)
         {
-            Rect screen = ToScreen(position);
-            _drawing.Add(new GUIDraw { kind = kind, rect = screen, text = text });
+            Rect screen = Clip(ToScreen(position));
+            if (screen.width > 0 && screen.height > 0) _drawing.Add(new GUIDraw { kind = kind, rect = screen, text = text });
             return screen;
         }
 
@@ -121,18 +153,28 @@ namespace UnityEngine
         public static void BeginGroup(Rect position)
         {
             _offsets.Push(_offset);
+            _clips.Push(_clip);
+            _clip = Clip(ToScreen(position));
             _offset = new Vector2(_offset.x + position.x, _offset.y + position.y);
         }
 
         public static void EndGroup()
         {
             if (_offsets.Count > 0) _offset = _offsets.Pop();
+            if (_clips.Count > 0) _clip = _clips.Pop();
         }
 
+        // A drag inside the view's area moves its content with it, within the view.
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal = false, bool alwaysShowVertical = false)
         {
-            _offsets.Push(_offset);
-            _offset = new Vector2(_offset.x + position.x - scrollPosition.x - viewRect.x, _offset.y + position.y - scrollPosition.y - viewRect.y);
+            Event e = Event.current;
+            if (e.type == EventType.MouseDrag && enabled && Clip(ToScreen(position)).Contains(e.mousePosition))
+            {
+                scrollPosition.x = Mathf.Clamp(scrollPosition.x - e.delta.x, 0, Math.Max(0, viewRect.width - position.width));
+                scrollPosition.y = Mathf.Clamp(scrollPosition.y - e.delta.y, 0, Math.Max(0, viewRect.height - position.height));
+            }
+            BeginGroup(position);
+            _offset = new Vector2(_offset.x - scrollPosition.x - viewRect.x, _offset.y - scrollPosition.y - viewRect.y);
             return scrollPosition;
         }
 
@@ -160,9 +202,9 @@ namespace UnityEngine
         static string Field(string kind, Rect position, string text, int maxLength, string shown)
         {
             int id = _fieldId++;
-            Rect screen = ToScreen(position);
+            Rect screen = Clip(ToScreen(position));
             GUIDraw field = new GUIDraw { kind = kind, rect = screen, text = shown };
-            _drawing.Add(field);
+            if (screen.width > 0 && screen.height > 0) _drawing.Add(field);
             if (Hit(screen)) _focusedField = id;
             if (id == _focusedField && _pendingText != null)
             {
