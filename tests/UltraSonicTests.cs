@@ -1,20 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Sound codes: the codec stand-in, the speaker and microphone, UltraSonic's send and receive.</summary>
 public class UltraSonicTests : Fresh
 {
-    // Waits until the receive thread has let go of the microphone (and cleared itself, just after).
-    static void Released()
-    {
-        Assert.True(RunUntil(() => !Microphone.IsRecording(null)));
-        Thread.Sleep(20);
-    }
-
     // What a reception makes of a wave heard quieter, after some silence.
     (ulong, int) Receive(float[] wave, int offset)
     {
@@ -28,7 +20,7 @@ public class UltraSonicTests : Fresh
         RunUntil(() => got != null);
         UltraSonic.removeReceivedEvent(heard);
         UltraSonic.stopReceive();
-        Released();
+        ReceptionEnded();
         return got ?? default;
     }
 
@@ -77,14 +69,14 @@ public class UltraSonicTests : Fresh
         Assert.True(UltraSonic.isReceiving && Microphone.IsRecording(null));
         EngineLoop.Run(0.5f);
         UltraSonic.stopReceive();
-        Released();
+        ReceptionEnded();
         Assert.False(UltraSonic.isReceiving);
 
         UltraSonic.startReceive();
         EngineLoop.Run(0.5f);
         Assert.True(UltraSonic.send(7));
         Assert.False(UltraSonic.isReceiving);
-        Released();
+        ReceptionEnded();
         Assert.True(RunUntil(() => File.Exists(WavFile.speakerPath)));
     }
 }

@@ -15,8 +15,7 @@ public class UltrasonicScreenTests : Fresh
     {
         // The receive thread ends on a frame after the screen stops it.
         GUIMain.Instance?._sceneHandler?.updateState(null);
-        RunUntil(() => !Microphone.IsRecording(null));
-        Thread.Sleep(20);
+        ReceptionEnded();
         base.Dispose();
     }
 
