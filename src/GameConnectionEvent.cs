@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The connection to the game server (stubs/GameServer.cs): sends commands and raises the events of
-/// their answers; an entered login loads the camp level.
+/// their answers; an entered login sets the lessons the server kept and loads the camp level.
 /// </summary>
 public class GameConnectionEvent : MonoBehaviour
 {
@@ -49,8 +49,13 @@ public class GameConnectionEvent : MonoBehaviour
 		}
 	}
 
-	void loginEntered()
+	/// <summary>The player's finished lessons are the ones the server kept.</summary>
+	void loginEntered(string[] tutorLessons)
 	{
+		for (int i = 0; i < Inventory.mainInstance.tutorFlags.Length; i++)
+		{
+			Inventory.mainInstance.tutorFlags[i] = System.Array.IndexOf(tutorLessons, ((Inventory.TutorLesson)i).ToString()) >= 0;
+		}
 		if (GameConfig.EnableLoadingScene)
 		{
 			GUILoadindPageEventHandler.helpLoadCampLevel(GameStart.CAMP_LEVEL);

@@ -1,9 +1,10 @@
-// Stand-in for the game server behind GameConnectionEvent. It enters the player of a bypass id, keeps
-// what each player did (finished tutor lessons, started stages) in gameserver.txt in the data folder,
-// one line each ("bypassId tutor LESSON", "bypassId stage STAGE backing PLAYER record ID"), and
-// answers on the next frame, as replies from the network arrive.
+// Stand-in for the game server behind GameConnectionEvent. It enters the player of a bypass id (handing
+// back the lessons that player finished), keeps what each player did (finished tutor lessons, started
+// stages) in gameserver.txt in the data folder, one line each ("bypassId tutor LESSON", "bypassId stage
+// STAGE backing PLAYER record ID"), and answers on the next frame, as replies from the network arrive.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public static class GameServer
@@ -12,11 +13,14 @@ public static class GameServer
 
     static string FilePath => Path.Combine(Application.persistentDataPath, "gameserver.txt");
 
-    public static void login(int bypassId, Action entered)
+    /// <summary>Enters the player; the answer hands back the lessons recorded for that player.</summary>
+    public static void login(int bypassId, Action<string[]> entered)
     {
         _player = bypassId;
+        string[] lessons = File.Exists(FilePath) ? File.ReadAllLines(FilePath).Select(l => l.Split(' '))
+            .Where(w => w.Length == 3 && w[0] == bypassId.ToString() && w[1] == "tutor").Select(w => w[2]).ToArray() : new string[0];
         record("login");
-        EngineLoop.Post(entered);
+        EngineLoop.Post(() => entered(lessons));
     }
 
     public static void setTutorFlag(string lesson) => record("tutor " + lesson);

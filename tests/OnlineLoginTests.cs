@@ -61,6 +61,24 @@ public class OnlineLoginTests : Fresh
     }
 
     [Fact]
+    public void ALessonFinishedOnlineStaysFinishedAtTheNextLoginOfThatPlayerOnly()
+    {
+        StartToLogin();
+        Login("alice", "secret");
+        Assert.True(RunUntil(() => Shows("Welcome to the camp!")));
+        Tap("btnOK");
+        foreach (string user in new[] { "alice", "bob" })
+        {
+            EngineLoop.Reset();
+            StartToLogin();
+            Login(user, user == "alice" ? "secret" : "pw");
+            if (user == "bob") SetNickname("Bob");
+            Assert.True(RunUntil(() => Drawn("btnOK") != null));
+            Assert.Equal(user == "bob", Shows("Welcome to the camp!"));
+        }
+    }
+
+    [Fact]
     public void GameServerRecordsTheLessonAndAnswersStageStartsWithNewRecordIds()
     {
         StartToLogin();

@@ -79,6 +79,7 @@ public class StageScreenTests : Fresh
     {
         StartToCamp(tutorDone: true);
         GameConfig.OnlineMode = true;
+        File.WriteAllLines(Path.Combine(dataDir, "gameserver.txt"), System.Enum.GetNames(typeof(Inventory.TutorLesson)).Select(l => "7 tutor " + l));
         GameConnectionEvent.Instance.excuteCmd(new GameConnectionLoginCmd { _bypassId = 7 });
         EngineLoop.Run(0.2f);
         Open();
