@@ -87,11 +87,11 @@ public abstract class Fresh : IDisposable
         Inventory.mainInstance = null;
     }
 
-    /// <summary>Runs frames, giving the game's threads a little real time, until done() or the timeout.</summary>
     /// <summary>Runs frames until the ultrasonic receive thread has ended: it clears itself last.</summary>
     protected static void ReceptionEnded() => Assert.True(RunUntil(() =>
         typeof(UltraSonicAndroid).GetField("_receiveThread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null) == null));
 
+    /// <summary>Runs frames, giving the game's threads a little real time, until done() or the timeout.</summary>
     protected static bool RunUntil(Func<bool> done, float seconds = 10)
     {
         for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameTime)

@@ -69,7 +69,7 @@ public class OnlineLoginTests : Fresh
         Tap("btnOK");
         foreach (string user in new[] { "alice", "bob" })
         {
-            EngineLoop.Reset();
+            NewRun();
             StartToLogin();
             Login(user, user == "alice" ? "secret" : "pw");
             if (user == "bob") SetNickname("Bob");

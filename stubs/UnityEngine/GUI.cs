@@ -109,7 +109,6 @@ namespace UnityEngine
         {
             lastFrame = _drawing;
             _tap = null;
-            Event.current = new Event();
         }
 
         internal static void Reset()
@@ -167,13 +166,13 @@ namespace UnityEngine
         // A drag inside the view's area moves its content with it, within the view.
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal = false, bool alwaysShowVertical = false)
         {
+            BeginGroup(position);
             Event e = Event.current;
-            if (e.type == EventType.MouseDrag && enabled && Clip(ToScreen(position)).Contains(e.mousePosition))
+            if (e.type == EventType.MouseDrag && enabled && _clip.Contains(e.mousePosition))
             {
                 scrollPosition.x = Mathf.Clamp(scrollPosition.x - e.delta.x, 0, Math.Max(0, viewRect.width - position.width));
                 scrollPosition.y = Mathf.Clamp(scrollPosition.y - e.delta.y, 0, Math.Max(0, viewRect.height - position.height));
             }
-            BeginGroup(position);
             _offset = new Vector2(_offset.x - scrollPosition.x - viewRect.x, _offset.y - scrollPosition.y - viewRect.y);
             return scrollPosition;
         }
