@@ -35,11 +35,16 @@ public class UltraSonicTests : Fresh
         Assert.Equal(52207, Speaker().Length);
         Assert.True(Speaker().Max() > 0.5f);
         File.Delete(WavFile.speakerPath);
-        lock (UltraSonicAndroid.codedata) // holding the clip keeps the send thread from finishing
-        {
-            Assert.True(UltraSonic.send(5));
-            Assert.False(UltraSonic.send(6));
-        }
+        Assert.True(UltraSonic.send(5));
+        Assert.True(RunUntil(() => File.Exists(WavFile.speakerPath)));
+    }
+
+    [Fact]
+    public void ASendThroughTheComponentAlreadyInTheScenePlays()
+    {
+        UltraSonicAndroid.codedata = null; // as at a program's start
+        new GameObject("UltraSonic").AddComponent<UltraSonicAndroid>();
+        Assert.True(UltraSonic.send(12345));
         Assert.True(RunUntil(() => File.Exists(WavFile.speakerPath)));
     }
 
@@ -69,6 +74,7 @@ public class UltraSonicTests : Fresh
         Assert.True(UltraSonic.isReceiving && Microphone.IsRecording(null));
         EngineLoop.Run(0.5f);
         UltraSonic.stopReceive();
+        Assert.False(Microphone.IsRecording(null));
         ReceptionEnded();
         Assert.False(UltraSonic.isReceiving);
 
@@ -78,5 +84,25 @@ public class UltraSonicTests : Fresh
         Assert.False(UltraSonic.isReceiving);
         ReceptionEnded();
         Assert.True(RunUntil(() => File.Exists(WavFile.speakerPath)));
+    }
+
+    [Fact]
+    public void AReceptionStartedAgainRightAfterACodeHearsTheNext()
+    {
+        ulong[] codes = { 4094, 4095 };
+        foreach (ulong code in codes) WavFile.Write(Path.Combine(dataDir, code + ".wav"), CodeWave(code, 21));
+        ulong heard = 0;
+        Action<ulong, int, int> hear = (code, len, version) => heard = code;
+        UltraSonic.addReceivedEvent(hear);
+        foreach (ulong code in codes)
+        {
+            UltraSonic.stopReceive(); // the second time, the receive thread still rests after the first code
+            Microphone.Hear(Path.Combine(dataDir, code + ".wav"));
+            UltraSonic.startReceive();
+            Assert.True(RunUntil(() => heard == code));
+        }
+        UltraSonic.removeReceivedEvent(hear);
+        UltraSonic.stopReceive();
+        ReceptionEnded();
     }
 }

@@ -92,13 +92,12 @@ public class UltraSonicAndroid : MonoBehaviour
     //需要发送的数据是16bit的，需要转换为32bit的，转换方法如下,暂时就只有正常发送需要转，语音识别都是32bit数据
     public static float pcm16uiTo32f(UInt16 us)
     {
-        // Maps 0..65535 onto roughly 1..3 and halves it to 0.5..1.5, then clamps the result to at
-        // most 1. For example, 32767 becomes 1.
-        float retF = ((float)us/32767f + 1) / 2;
+        // Maps 0..65535 onto -1..1, clamped to at most 1. For example, 32767 becomes 0.
+        float retF = (float)us/32767f - 1;
         if(retF > 1)
             retF = 1;
-        if(retF < 0)
-            retF = 0;
+        if(retF < -1)
+            retF = -1;
         return retF;
     }
 
@@ -162,8 +161,7 @@ public class UltraSonicAndroid : MonoBehaviour
                 pos += tmpReadLen;
             }
         }
-        _ultraSonic.audio.clip.SetData(wave32f, 0);
-        // Playback is left to Update on the main thread.
+        // Filling the clip and playback are left to Update on the main thread.
         canPlaySound = true;
         sendThread = null;
         _isSending = false;
@@ -235,11 +233,11 @@ public class UltraSonicAndroid : MonoBehaviour
             oldmicPosition = micPosition;
             canMicGetData = true;
             isMicGotData = false;
-            // Busy-waits until Update has copied the microphone data. Nothing here sleeps or times
-            // out.
+            // Busy-waits until Update has copied the microphone data, or until stopReceive. Nothing
+            // here sleeps or times out.
             while(true)
             {
-                if(isMicGotData)
+                if(isMicGotData || !isReceiving)
                     break;
             }
             
@@ -399,9 +397,6 @@ public class UltraSonicAndroid : MonoBehaviour
             }
         }
         
-        // Microphone.End is called from the background thread when the loop exits.
-        Microphone.End(micName);
-        
         receiveThread = null;
     }
 
@@ -435,6 +430,8 @@ public class UltraSonicAndroid : MonoBehaviour
         {
             return;
         }
+        // A stopped reception may still be ending on its thread, which cannot be started again.
+        _receiveThread?.Join();
         micName = Microphone.devices[0];
         micSound = Microphone.Start(micName, true, 10, 44100);
         if (micSound == null)
@@ -444,6 +441,7 @@ public class UltraSonicAndroid : MonoBehaviour
         // Sized to the whole clip, so Update's GetData snapshot covers the entire ring.
         micData = new float[micSound.samples * micSound.channels];
         doGetNew = true;
+        micReadPosition = leftdatalen = 0;
         _isReceiving = true;
         canMicGetData = false;
         isMicGotData = false;
@@ -452,14 +450,18 @@ public class UltraSonicAndroid : MonoBehaviour
         receiveThread.Start ();
     }
     
+    /// <summary>
+    /// Ends the microphone here, on the caller's main thread; the receive thread ends on its own.
+    /// </summary>
     public static void stopReceive()
     {
         _isReceiving = false;
+        Microphone.End(micName);
     }
 
     /// <summary>
-    /// Reuses an existing component in the scene, if any. Only a newly created component gets the
-    /// 52207-sample mono send clip.
+    /// Reuses an existing component in the scene, if any. Either gets the 52207-sample mono send
+    /// clip.
     /// </summary>
     private static void createUltraSonic() {
         if( _ultraSonic != null )
@@ -469,9 +471,8 @@ public class UltraSonicAndroid : MonoBehaviour
         {
             GameObject go = new GameObject("UltraSonicAndroid");
             _ultraSonic = go.AddComponent<UltraSonicAndroid>();
-            
-            codedata = AudioClip.Create("SendSound", 52207, 1, 44100, false, false);
-            _ultraSonic.audio.clip = codedata;
         }
+        codedata = AudioClip.Create("SendSound", 52207, 1, 44100, false, false);
+        _ultraSonic.audio.clip = codedata;
     }
 }

@@ -16,12 +16,15 @@ public class WebViewPlugin
             {
                 using( AndroidJavaObject jo = jSDK.GetStatic<AndroidJavaObject>( "currentActivity" ) )
                 {
-                    jWebView.CallStatic ("showDialog", new System.Object[] {
-                        jo,
-                        url,
-                        convertToMap(postParameters),
-                        msgHandler
-                    });
+                    using( AndroidJavaObject map = convertToMap(postParameters) )
+                    {
+                        jWebView.CallStatic ("showDialog", new System.Object[] {
+                            jo,
+                            url,
+                            map,
+                            msgHandler
+                        });
+                    }
                 }
             }
         }

@@ -1,6 +1,7 @@
 // Stand-in for the engine's audio (UnityEngine.AudioClip, AudioSource, Microphone): clips hold
 // float samples. The devices are WAV files: what the speaker plays is written to speaker.wav in the
 // data folder; the microphone hears a WAV file (MIC_WAV, or Microphone.Hear) as game time passes.
+// As in the engine, clips and the microphone throw when called off the main thread.
 using System;
 using System.IO;
 using System.Text;
@@ -19,15 +20,17 @@ namespace UnityEngine
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream) =>
             new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, _data = new float[lengthSamples * channels] };
 
-        // Both lock the clip: the game fills clips from its own threads.
+        // Both lock the clip: the microphone fills it as time passes.
         public bool SetData(float[] data, int offsetSamples)
         {
+            EngineLoop.MainThreadOnly("AudioClip.SetData");
             lock (this) Array.Copy(data, 0, _data, offsetSamples * channels, Math.Min(data.Length, _data.Length - offsetSamples * channels));
             return true;
         }
 
         public bool GetData(float[] data, int offsetSamples)
         {
+            EngineLoop.MainThreadOnly("AudioClip.GetData");
             _beforeRead?.Invoke();
             lock (this) Array.Copy(_data, offsetSamples * channels, data, 0, Math.Min(data.Length, _data.Length - offsetSamples * channels));
             return true;
@@ -82,6 +85,7 @@ namespace UnityEngine
         /// <summary>Starts recording; the file of MIC_WAV is heard from here when none was given.</summary>
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
+            EngineLoop.MainThreadOnly("Microphone.Start");
             string env = Environment.GetEnvironmentVariable("MIC_WAV");
             lock (_lock)
             {
@@ -99,6 +103,7 @@ namespace UnityEngine
 
         public static int GetPosition(string deviceName)
         {
+            EngineLoop.MainThreadOnly("Microphone.GetPosition");
             lock (_lock)
             {
                 if (_clip == null) return 0;
@@ -114,6 +119,7 @@ namespace UnityEngine
 
         public static void End(string deviceName)
         {
+            EngineLoop.MainThreadOnly("Microphone.End");
             lock (_lock) _clip = null;
         }
 

@@ -18,6 +18,14 @@ namespace UnityEngine
         static readonly ConcurrentQueue<Action> _posted = new ConcurrentQueue<Action>();
         static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
         internal static string _levelToLoad;
+        static System.Threading.Thread _mainThread;
+
+        /// <summary>The engine's calls that throw when made off the thread that runs the frames.</summary>
+        internal static void MainThreadOnly(string call)
+        {
+            if (_mainThread != null && _mainThread != System.Threading.Thread.CurrentThread)
+                throw new InvalidOperationException(call + " can only be called from the main thread.");
+        }
 
         internal static IEnumerable<GameObject> Live => _objects.Where(g => !g._destroyed).ToArray();
         internal static void Register(GameObject go) => _objects.Add(go);
@@ -38,6 +46,7 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            _mainThread = System.Threading.Thread.CurrentThread;
             Time.Advance(FrameTime);
             while (_posted.TryDequeue(out Action a)) Guard(a);
             foreach (Component c in _notStarted.ToArray())
@@ -104,6 +113,7 @@ namespace UnityEngine
         /// <summary>Destroys every object: a fresh engine, as when the program starts again.</summary>
         public static void Reset()
         {
+            _mainThread = System.Threading.Thread.CurrentThread;
             foreach (GameObject go in _objects.ToArray()) Destroy(go);
             DestroyPending();
             _notStarted.Clear();
