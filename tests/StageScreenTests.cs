@@ -91,15 +91,19 @@ public class StageScreenTests : Fresh
     }
 
     [Fact]
-    public void TheFriendsPanelListsTheGameCenterRanksAsTheCodeSortsThem()
+    public void TheFriendsPanelListsTheGameCenterRanksBestFirstWithTheirAvatars()
     {
-        File.WriteAllLines(Path.Combine(dataDir, "GameCenter360Friends.txt"), new[] { "q1 Ann 300", "q2 Bob 500", "q3 Cid 100" });
+        string[] names = { "Ann 300", "Bob 500", "Cid 100" };
+        foreach (string name in names) File.WriteAllText(Path.Combine(dataDir, name[..3] + ".png"), "");
+        File.WriteAllLines(Path.Combine(dataDir, "GameCenter360Friends.txt"), names.Select(n => "q " + n + " " + Path.Combine(dataDir, n[..3] + ".png")));
         GameConfig.ENABLE_360_GAMECENTER = true;
         StartToCamp(tutorDone: true);
         Open();
-        EngineLoop.Frame();
+        Unity360GameCenterPlugin.getGameFriendRank(1, 0, 20, 1); // a second reply while the avatars load
+        EngineLoop.Run(0.2f);
         string[] labels = GUI.lastFrame.Where(d => d.kind == "label").Select(d => d.text).ToArray();
-        Assert.Equal(new[] { "3", "100", "Cid", "2", "300", "Ann", "1", "500", "Bob" }, labels.SkipWhile(t => t != "3").Take(9));
+        Assert.Equal(new[] { "1", "500", "Bob", "2", "300", "Ann", "3", "100", "Cid" }, labels.SkipWhile(t => t != "1").Take(9));
+        Assert.Equal(new[] { "Bob.png", "Ann.png", "Cid.png" }, GUI.lastFrame.Where(d => d.text != null && d.text.EndsWith(".png")).Select(d => d.text));
         Assert.Equal(330, Drawn("Best time").rect.y);
     }
 

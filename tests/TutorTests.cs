@@ -44,6 +44,18 @@ public class TutorTests : Fresh
     }
 
     [Fact]
+    public void TheVersusLessonWhoseFlagIsSetWaitsForTheEarlierLessons()
+    {
+        StartToLogin();
+        Register("Hero");
+        Inventory.mainInstance.bitFlagArray[10] = 1;
+        EngineLoop.Run(2.5f);
+        Assert.IsType<GUITutorStartBattleStateHandler>(Lesson);
+        Tap("btnOK");
+        Assert.IsType<GUITutorStartBattle2StateHandler>(Lesson);
+    }
+
+    [Fact]
     public void WhileALessonShowsOnlyTheTutorTakesTaps()
     {
         StartToLogin();
@@ -72,7 +84,7 @@ public class TutorTests : Fresh
         Assert.Null(Lesson);
         Assert.False(GUIMain.Instance._freezeGUI);
         inventory.bitFlagArray[10] = 1;
-        EngineLoop.Run(0.1f);
+        EngineLoop.Run(60); // a refused start waits 60 s
         Assert.IsType<GUITutorUnlockPvpStateHandler>(Lesson);
         Assert.True(Shows(Tip(GUITutorStateHandler.TutorFlag.UNLOCK_PVP)));
     }

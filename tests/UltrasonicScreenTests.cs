@@ -33,6 +33,11 @@ public class UltrasonicScreenTests : Fresh
         Tap("btnRegisterNickname");
         EngineLoop.Run(3);
         before?.Invoke();
+        Enter(tab);
+    }
+
+    static void Enter(string tab)
+    {
         GUIStateHandler scene = GUIMain.Instance._sceneHandler;
         scene.updateState(GUIStateHandler.attachComponentTo<GUIUltraSonicStateHandler>(scene.gameObject),
             new GUIStateHandler.EnterStateStringParam { _stringParam = tab });
@@ -157,5 +162,17 @@ public class UltrasonicScreenTests : Fresh
         Assert.NotNull(Drawn("listenerIdle"));
         Assert.False(GUIPopupStateHandler.Instance.hasPopup());
         Assert.Equal(cash + 777, Player.cash);
+    }
+
+    [Fact]
+    public void AfterLeavingDuringAMoneyRequestTheNextRequestIsSent()
+    {
+        Open("Ultrasonic");
+        Tap("btnGetMoney");
+        Tap("btnClose");
+        Enter("Ultrasonic");
+        File.Delete(WavFile.speakerPath);
+        Tap("btnGetMoney");
+        Assert.True(RunUntil(() => File.Exists(WavFile.speakerPath)));
     }
 }

@@ -525,7 +525,7 @@ public class GUICashGoldChangeStateHandler : GUIStateHandler, ItemmallPayStateLi
             // panel is always shown. Otherwise the single 500-coin offer stays up until it has
             // been bought.
             bool palatformRestriction = GameConfig.GameBuildTarget != GameConfig.BuildTarget.PRIRONOR_CNMOBILE && GameConfig.GameBuildTarget != GameConfig.BuildTarget.PRIRONOR_TELECOM;
-            palatformRestriction &= ServerDownloadDataPool.Instance.Goldcoin500Data.Enable > 0;
+            palatformRestriction &= ServerDownloadDataPool.Instance != null && ServerDownloadDataPool.Instance.Goldcoin500Data.Enable > 0;
             if (palatformRestriction)
             {
                 bool has = OfflineManager.Instance.isPurchased(GameConfig.GOLDCOIN500_IDENTIFIER(), _itemmallDataList);

@@ -61,14 +61,14 @@ public class GUITutorStateHandler : GUIStateHandler
 	
 	void Update ()
     {
-        if (_failTutor && _failTutorTime + 60 >= Time.realtimeSinceStartup)
+        if (_failTutor && _failTutorTime + 60 < Time.realtimeSinceStartup)
         {
             _failTutor = false;
         }
 
         // && binds tighter than ||, so the middle clause skips only when neither the main nor the
         // end-stage handler has a current state. The method also skips while a previous start was
-        // refused, tutoring is off, the GUI is frozen, or a popup is open.
+        // refused (for 60 s), tutoring is off, the GUI is frozen, or a popup is open.
         if (_failTutor || !_enableTutor || GUIMain.Instance._freezeGUI || (GUIMainEventHandler.Instance == null || GUIMainEventHandler.Instance.CurStateHandler == null) && (GUIEndStageEventHandler.Instance == null || GUIEndStageEventHandler.Instance.CurStateHandler == null) || (GUIPopupStateHandler.Instance != null && GUIPopupStateHandler.Instance.hasPopup()))
         {
             return;
@@ -96,13 +96,13 @@ public class GUITutorStateHandler : GUIStateHandler
                     startTutorMode(TutorFlag.GUI_COMPOUND);
                 }
 
-                // PVP Tutor
-                if (_curTutorFlag != TutorFlag.UNLOCK_PVP && !isTutorFinished(TutorFlag.UNLOCK_PVP))
+                // PVP Tutor, unless a lesson above has just started
+                if (!inTutorMode() && _curTutorFlag != TutorFlag.UNLOCK_PVP && !isTutorFinished(TutorFlag.UNLOCK_PVP))
                 {
                     startTutorMode(TutorFlag.UNLOCK_PVP);
                 }
                 // WorldBoss Tutor
-                else if (_curTutorFlag != TutorFlag.UNLOCK_WORLDBOSS && !isTutorFinished(TutorFlag.UNLOCK_WORLDBOSS))
+                else if (!inTutorMode() && _curTutorFlag != TutorFlag.UNLOCK_WORLDBOSS && !isTutorFinished(TutorFlag.UNLOCK_WORLDBOSS))
                 {
                     startTutorMode(TutorFlag.UNLOCK_WORLDBOSS);
                 }

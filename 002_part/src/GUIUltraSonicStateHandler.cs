@@ -202,6 +202,7 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
 
       
       StopCoroutine("requestSendGetMoney");
+      _sendingState = 0;
 
       // 離開此GUI時，音樂回復成設定的值
       if(GUIMainEventHandler.Instance != null) {

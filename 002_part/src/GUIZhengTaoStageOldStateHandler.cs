@@ -769,8 +769,8 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
             int rank1 = int.Parse(v1._rank);
             int rank2 = int.Parse(v2._rank);
 
-            // Orders by descending rank number, so for example ranks 1, 3, 2 become 3, 2, 1.
-            return rank2 - rank1;
+            // Orders by ascending rank number, so for example ranks 1, 3, 2 become 1, 2, 3.
+            return rank1 - rank2;
         }
     }
 
@@ -815,7 +815,8 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
 
     IEnumerator loadImgTexture()
     {
-        foreach (RankInfo info in _rankInfoList)
+        // A copy: a later callback rebuilds the list while these downloads are pending.
+        foreach (RankInfo info in _rankInfoList.ToArray())
         {
             // Avatars are fetched one at a time, in list order. A failed download leaves _img
             // null, so the placeholder texture keeps showing.
