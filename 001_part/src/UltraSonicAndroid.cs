@@ -65,7 +65,7 @@ public class UltraSonicAndroid : MonoBehaviour
 
     /// <summary>
     /// Hands work over to the main thread. Background threads set flags, and SetData, PlayOneShot
-    /// and Microphone calls happen here.
+    /// and the microphone reads happen here.
     /// </summary>
     void Update()
     {
@@ -460,8 +460,8 @@ public class UltraSonicAndroid : MonoBehaviour
     }
 
     /// <summary>
-    /// Reuses an existing component in the scene, if any. Either gets the 52207-sample mono send
-    /// clip.
+    /// Reuses an existing component in the scene, if any. Either way the component gets the
+    /// 52207-sample mono send clip.
     /// </summary>
     private static void createUltraSonic() {
         if( _ultraSonic != null )
