@@ -12,8 +12,7 @@ public class UltraSonicAndroid : MonoBehaviour
     public static readonly int False = 0, True = 1;
 
     /// <summary>
-    /// Each member is a code width in bits mapped to a length value. send passes 28 directly, which
-    /// equals Code18Bit.
+    /// Each member is a code width in bits mapped to a length value. send uses Code18Bit.
     /// </summary>
     public enum CodeLen
     {
@@ -93,7 +92,7 @@ public class UltraSonicAndroid : MonoBehaviour
     public static float pcm16uiTo32f(UInt16 us)
     {
         // Maps 0..65535 onto -1..1, clamped to at most 1. For example, 32767 becomes 0.
-        float retF = (float)us/32767f - 1;
+        float retF = us/32767f - 1;
         if(retF > 1)
             retF = 1;
         if(retF < -1)
@@ -151,10 +150,10 @@ public class UltraSonicAndroid : MonoBehaviour
         wave32f = new float[52207];
         for (int i = 0; i < 37; i++)
         {
-            tmpReadLen = (int)GetCodeWave(ref sendBuffer, readLength);
+            tmpReadLen = GetCodeWave(ref sendBuffer, readLength);
             if (tmpReadLen > 0)
             {
-                Marshal.Copy(sendBuffer, tmpReadC, 0, (int)readLength);
+                Marshal.Copy(sendBuffer, tmpReadC, 0, readLength);
                 // The byte offset is pos*4 because both int and float are 4 bytes. The ints are
                 // copied bitwise into the float array.
                 Buffer.BlockCopy(tmpReadC, 0, wave32f, pos * 4, tmpReadLen * 4);
@@ -179,7 +178,7 @@ public class UltraSonicAndroid : MonoBehaviour
         if(isSending)
             return false;
 
-        if(SendSonicCode (code, 28) == False)
+        if(SendSonicCode (code, (int)CodeLen.Code18Bit) == False)
             return false;
 
         canPlaySound = false;
