@@ -147,7 +147,7 @@ public class PriroNorDLogPlugin
     {
         // The trailing 0 and empty string fill fixed slots; CallStatic picks the Java method by
         // name and argument types, so count and order must match the Java side.
-        PluginClass.CallStatic("moneyflow", (int)actionType, addCount, (int)moneyType, (int)(reason), 0, string.Empty);
+        PluginClass.CallStatic("moneyflow", (int)actionType, addCount, (int)moneyType, (int)reason, 0, string.Empty);
     }
 
     // 道具增减

@@ -78,8 +78,7 @@ public class PriroNorRankingPlugin
 	public static string getUserNickName() {
 		if (_pluginObject != null)
 		{
-			string name = _pluginObject.Call<string>("getUserNickName");
-			return name;
+			return _pluginObject.Call<string>("getUserNickName");
 		}
 		return String.Empty;
 	}

@@ -10,9 +10,9 @@ public class SimcardPlugin
         {
             using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
             {
-                using (AndroidJavaClass jSimcng = new AndroidJavaClass ("com.albelix.unitysimcard.UnitySimCard"))
+                using (AndroidJavaClass jSimCard = new AndroidJavaClass ("com.albelix.unitysimcard.UnitySimCard"))
                 {
-                    return jSimcng.CallStatic<bool>("isCMCard", new object[] {jo});
+                    return jSimCard.CallStatic<bool>("isCMCard", new object[] {jo});
                 }
             }
         }
@@ -23,9 +23,9 @@ public class SimcardPlugin
         {
             using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
             {
-                using (AndroidJavaClass jSimcng = new AndroidJavaClass ("com.albelix.unitysimcard.UnitySimCard"))
+                using (AndroidJavaClass jSimCard = new AndroidJavaClass ("com.albelix.unitysimcard.UnitySimCard"))
                 {
-                    return jSimcng.CallStatic<bool>("isUnicomCard", new object[] {jo});
+                    return jSimCard.CallStatic<bool>("isUnicomCard", new object[] {jo});
                 }
             }
         }
@@ -36,9 +36,9 @@ public class SimcardPlugin
         {
             using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
             {
-                using (AndroidJavaClass jSimcng = new AndroidJavaClass ("com.albelix.unitysimcard.UnitySimCard"))
+                using (AndroidJavaClass jSimCard = new AndroidJavaClass ("com.albelix.unitysimcard.UnitySimCard"))
                 {
-                    return jSimcng.CallStatic<bool>("isTelecomCard", new object[] {jo});
+                    return jSimCard.CallStatic<bool>("isTelecomCard", new object[] {jo});
                 }
             }
         }
@@ -53,9 +53,9 @@ public class SimcardPlugin
         {
             using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
             {
-                using (AndroidJavaClass jSimcng = new AndroidJavaClass ("com.albelix.unitysimcard.UnitySimCard"))
+                using (AndroidJavaClass jSimCard = new AndroidJavaClass ("com.albelix.unitysimcard.UnitySimCard"))
                 {
-                    return jSimcng.CallStatic<string>("getIMSI", new object[] {jo});
+                    return jSimCard.CallStatic<string>("getIMSI", new object[] {jo});
                 }
             }
         }

@@ -25,9 +25,9 @@ public class UnicomVACPlugin {
     /// <summary>
     /// Does nothing until init has obtained the Java plugin object.
     /// </summary>
-    public static void purchase(string productIdentifier, string title, string money, string comsumeCode) {
+    public static void purchase(string productIdentifier, string title, string money, string consumeCode) {
         if( _pluginObject != null ) {
-            _pluginObject.Call("purchase", new System.Object[]{ productIdentifier, title, money, comsumeCode });
+            _pluginObject.Call("purchase", new System.Object[]{ productIdentifier, title, money, consumeCode });
         }
     }
 }
