@@ -1,5 +1,5 @@
 /* Stands in for the native Ultrasonic codec library (libUltrasonic.so) that UltraSonicAndroid
- * (001_part) imports and that can't be had. Own code, written from its callers; the build
+ * imports and that can't be had. Own code, written from its callers; the build
  * (Game.csproj) compiles it with gcc and copies it beside the binaries.
  *
  * The sound: phase-continuous tones at 44100 Hz. A preamble of PRE_HZ for 200 ms, then 46 bits of
