@@ -197,7 +197,7 @@ public class GUIDrawPrizeStageHandler : GUIStateHandler, PopupHandler
             {
                 // Uses the same tier index as drawPrize, so the row always shows the prizes of the
                 // next draw.
-                int count = Mathf.Min(15, Inventory.mainInstance.dayDrawPrizeCount * 5);
+                int tierStart = Mathf.Min(15, Inventory.mainInstance.dayDrawPrizeCount * 5);
 
                 for (int i = 0; i < 5; ++i)
                 {
@@ -206,7 +206,7 @@ public class GUIDrawPrizeStageHandler : GUIStateHandler, PopupHandler
 
                     GUI.DrawTexture(iconRect, component._texture2DList[0]);
 
-                    DrawInfo drawInfo = _drawInfoList[count + i];
+                    DrawInfo drawInfo = _drawInfoList[tierStart + i];
                     ItemCharSupporterInfo itemCharSupporterInfo = drawInfo._itemCharSupporterInfo;
                     if (itemCharSupporterInfo != null)
                     {
@@ -479,12 +479,12 @@ public class GUIDrawPrizeStageHandler : GUIStateHandler, PopupHandler
 
         // Picks the tier from today's draw count: 0 gives index 0, 1 gives 5, 2 gives 10, and 3 or
         // more stays at 15. The last tier therefore repeats for every draw after the third, and
-        // count + 4 never passes index 19.
-        int count = Mathf.Min(15, Inventory.mainInstance.dayDrawPrizeCount * 5);
+        // tierStart + 4 never passes index 19.
+        int tierStart = Mathf.Min(15, Inventory.mainInstance.dayDrawPrizeCount * 5);
         int sumProbability = 0;
         for (int i = 0; i < 5; ++i)
         {
-            sumProbability += _drawInfoList[count + i]._probability;
+            sumProbability += _drawInfoList[tierStart + i]._probability;
         }
 
         DrawInfo drawInfo = null;
@@ -496,10 +496,10 @@ public class GUIDrawPrizeStageHandler : GUIStateHandler, PopupHandler
         int random = Random.Range(0, sumProbability);
         for (int i = 0; i < 5; ++i)
         {
-            random -= _drawInfoList[count + i]._probability;
+            random -= _drawInfoList[tierStart + i]._probability;
             if (random < 0)
             {
-                drawInfo = _drawInfoList[count + i];
+                drawInfo = _drawInfoList[tierStart + i];
                 break;
             }
         }

@@ -10,7 +10,7 @@ public class GUIZenvaliaLogoStateHandler : GUIStateHandler
 	private GUIMain.GUIComponentGroup zenvaliaLogoGroup;
 	private GUIMain.GUIComponent loadingProgressBar;
 	
-	bool _displayLogo;
+	bool _logoDisplayFinished;
 	int _logoIndex;
 	Color _colorAlpha;
 	AnimationCurve _animCurve;
@@ -60,7 +60,7 @@ public class GUIZenvaliaLogoStateHandler : GUIStateHandler
 			// counts as finished at once.
 			GUIMain.Instance._dummyTexture = GUIStartPageEventHandler.Instance._blackTexture;
 			_logoIndex = 0;
-			_displayLogo = true;
+			_logoDisplayFinished = true;
 		}
 	}
 	
@@ -125,11 +125,11 @@ public class GUIZenvaliaLogoStateHandler : GUIStateHandler
 					GUI.EndGroup();
 					Matrix4x4 backupMatrix = GUI.matrix;
 					GUI.matrix = Matrix4x4.identity;
-					Rect rect2 = rect;
-					rect2.x = rect2.y = 0;
-					rect2.width = Screen.width;
-					rect2.height = Screen.height;
-					GUI.DrawTexture(rect2, component._texture2DList[0]);
+					Rect screenRect = rect;
+					screenRect.x = screenRect.y = 0;
+					screenRect.width = Screen.width;
+					screenRect.height = Screen.height;
+					GUI.DrawTexture(screenRect, component._texture2DList[0]);
 					GUI.matrix = backupMatrix;
 					GUI.BeginGroup(rect);
 				}
@@ -160,7 +160,7 @@ public class GUIZenvaliaLogoStateHandler : GUIStateHandler
 	/// </summary>
 	private IEnumerator waitLogoDisplay()
 	{
-		_displayLogo = false;
+		_logoDisplayFinished = false;
 		if(GameConfig.ENABLE_360_LOGO)
 		{
 			yield return new WaitForSeconds (1.5f);
@@ -179,13 +179,13 @@ public class GUIZenvaliaLogoStateHandler : GUIStateHandler
 			yield return new WaitForSeconds (3f);
 		}
 		
-		_displayLogo = true;
+		_logoDisplayFinished = true;
 	}
 	
 	public bool IsFinishedDisplayLogo
 	{
 		get
-		{return _displayLogo;}
+		{return _logoDisplayFinished;}
 	}
 	
 	private void Update()
