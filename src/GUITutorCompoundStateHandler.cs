@@ -4,7 +4,7 @@
 /// </summary>
 public class GUITutorCompoundStateHandler : GUITutorLessonStateHandler
 {
-	const int MATERIAL_ITEM_ID = 4205;
+	public const int MATERIAL_ITEM_ID = 4205;
 
 	public GUITutorCompoundStateHandler() : base(GUITutorStateHandler.TutorFlag.GUI_COMPOUND)
 	{

@@ -103,11 +103,11 @@ public class GUIRankingPrizeListStateHandler : GUIStateHandler {
 			{
 				// _myPlace must parse as an integer or this throws during drawing. Only places 1
 				// to 3 index the first three textures.
-				int num = int.Parse(prizeInfo._myPlace);
-				if (num > 0 && num <= 3)
+				int place = int.Parse(prizeInfo._myPlace);
+				if (place > 0 && place <= 3)
 				{
 					// top3 numbers
-					GUI.DrawTexture(rect, component._texture2DList[num - 1]);
+					GUI.DrawTexture(rect, component._texture2DList[place - 1]);
 				}
 				else
 				{
@@ -154,10 +154,10 @@ public class GUIRankingPrizeListStateHandler : GUIStateHandler {
 						prizeInfo._prizeStatus == CompetitionPrizeInfo.PrizeStatus.APPLYING_PRIZE
 					)
 				{
-					GUIStyle s_buttonBlue = GUIMain.Instance.getGUIStyle();
-					s_buttonBlue.normal.background = component._texture2DList[0];
-					s_buttonBlue.active.background = component._texture2DList[1];
-					if(GUI.Button(rect, string.Empty, s_buttonBlue))
+					GUIStyle buttonStyle = GUIMain.Instance.getGUIStyle();
+					buttonStyle.normal.background = component._texture2DList[0];
+					buttonStyle.active.background = component._texture2DList[1];
+					if(GUI.Button(rect, string.Empty, buttonStyle))
 					{
 						applyPrize(prizeInfo);
 					}
@@ -227,7 +227,7 @@ public class GUIRankingPrizeListStateHandler : GUIStateHandler {
 		{
 			PopupInfo popupInfo = PopupInfo.Create(null, "ApplyPrize",
 			   TextResLang.get(GameConfig.TextResGroupEnum.Popup, textId),
-			   PopupType.MANUAL_CANCEL, PopupButtonType.OK, PopupButtonType.NONE, 1.000000f, -1, false);
+			   PopupType.MANUAL_CANCEL, PopupButtonType.OK, PopupButtonType.NONE, 1f, -1, false);
 			GUIPopupStateHandler.Instance.addPopup(popupInfo);
 			return;
 		}
@@ -263,7 +263,7 @@ public class GUIRankingPrizeListStateHandler : GUIStateHandler {
 
 		PopupInfo popupInfo = PopupInfo.Create(null, "ApplyPrize",
 			 TextResLang.get(GameConfig.TextResGroupEnum.Popup, textId),
-			 PopupType.MANUAL_CANCEL, PopupButtonType.OK, PopupButtonType.NONE, 1.000000f, -1, false);
+			 PopupType.MANUAL_CANCEL, PopupButtonType.OK, PopupButtonType.NONE, 1f, -1, false);
 		GUIPopupStateHandler.Instance.addPopup(popupInfo);
 	}
 

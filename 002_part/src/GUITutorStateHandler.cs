@@ -23,7 +23,7 @@ public class GUITutorStateHandler : GUIStateHandler
 
     private static GUITutorStateHandler _instance;
 
-    private TutorFlag _curTutorFlag = 0;
+    private TutorFlag _curTutorFlag = TutorFlag.NONE;
 
     private bool _failTutor = false;
     private float _failTutorTime = 0;
@@ -282,7 +282,7 @@ public class GUITutorStateHandler : GUIStateHandler
                 {
                     // Quantity is checked per inventory entry, not summed: two stacks of 6 do not
                     // meet the 10 required.
-                    if (itemData.itemInfo.itemId == 4205 && itemData.qty >= 10)
+                    if (itemData.itemInfo.itemId == GUITutorCompoundStateHandler.MATERIAL_ITEM_ID && itemData.qty >= 10)
                     {
                         enoughSoul = true;
                         break;

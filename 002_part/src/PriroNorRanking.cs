@@ -69,13 +69,13 @@ public class PriroNorRanking : RankingBase, IPriroNorRankingPluginHandler {
     bool _competitionStarting = false;
 
     List<RankInfo> _myRankInfoList;
-    List<RankInfo> _golbalRankInfoList;
+    List<RankInfo> _globalRankInfoList;
     List<CompetitionPrizeInfo> _prizeInfoList;
 
     void Awake()
     {
         _myRankInfoList = new List<RankInfo>();
-        _golbalRankInfoList = new List<RankInfo>();
+        _globalRankInfoList = new List<RankInfo>();
         _prizeInfoList = new List<CompetitionPrizeInfo>();
 
 		// The static event would keep this component referenced after destruction, so OnDestroy
@@ -377,16 +377,16 @@ public class PriroNorRanking : RankingBase, IPriroNorRankingPluginHandler {
             JSONObject userInfoJson = baseJson.GetField("userInfo");
             JSONObject topJson = baseJson.GetField("top");
 
-            _golbalRankInfoList.Clear();
-            readRankInfo(_golbalRankInfoList, userInfoJson);
+            _globalRankInfoList.Clear();
+            readRankInfo(_globalRankInfoList, userInfoJson);
             if (topJson != null)
             {
                 for (int i = 0; i < topJson.list.Count; i++)
                 {
-                    readRankInfo(_golbalRankInfoList, topJson[i]);
+                    readRankInfo(_globalRankInfoList, topJson[i]);
                 }
             }
-            noticeGetGlobalRankListResult(_golbalRankInfoList);
+            noticeGetGlobalRankListResult(_globalRankInfoList);
 
         }
         catch (Exception e)

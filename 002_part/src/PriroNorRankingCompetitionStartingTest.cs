@@ -9,13 +9,13 @@ using UnityEngine;
 public class PriroNorRankingCompetitionStartingTest : RankingBase, IPriroNorRankingPluginHandler
 {
     List<RankInfo> _myRankInfoList;
-    List<RankInfo> _golbalRankInfoList;
+    List<RankInfo> _globalRankInfoList;
     List<CompetitionPrizeInfo> _prizeInfoList;
 
     void Awake()
     {
         _myRankInfoList = new List<RankInfo>();
-        _golbalRankInfoList = new List<RankInfo>();
+        _globalRankInfoList = new List<RankInfo>();
         _prizeInfoList = new List<CompetitionPrizeInfo>();
     }
 
@@ -167,20 +167,20 @@ public class PriroNorRankingCompetitionStartingTest : RankingBase, IPriroNorRank
         JSONObject userInfoJson = baseJson.GetField("userInfo");
         JSONObject topJson = baseJson.GetField("top");
 
-        _golbalRankInfoList.Clear();
-        PriroNorRanking.readRankInfo(_golbalRankInfoList, userInfoJson);
+        _globalRankInfoList.Clear();
+        PriroNorRanking.readRankInfo(_globalRankInfoList, userInfoJson);
         if (topJson != null)
         {
             for (int i = 0; i < topJson.list.Count; i++)
             {
-                PriroNorRanking.readRankInfo(_golbalRankInfoList, topJson[i]);
+                PriroNorRanking.readRankInfo(_globalRankInfoList, topJson[i]);
             }
         }
-        foreach (RankInfo info in _golbalRankInfoList)
+        foreach (RankInfo info in _globalRankInfoList)
         {
             Debug.Log(info.ToString());
         }
-        noticeGetGlobalRankListResult(_golbalRankInfoList);
+        noticeGetGlobalRankListResult(_globalRankInfoList);
     }
 
     public void OnGetPrizeInfoListFail(string param)

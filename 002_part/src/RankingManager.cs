@@ -25,7 +25,7 @@ public class RankingManager : MonoBehaviour {
         _instance = this;
 
         DontDestroyOnLoad(this);
-        _ranking = createIRanking();
+        _ranking = createRanking();
     }
 
 
@@ -52,7 +52,7 @@ public class RankingManager : MonoBehaviour {
         }
     }
 
-    RankingBase createIRanking()
+    RankingBase createRanking()
     {
         if (GameConfig.EnablePriroNorRanking)
         {
@@ -69,7 +69,7 @@ public class RankingManager : MonoBehaviour {
         {
             if (_ranking == null)
             {
-                _ranking = createIRanking();
+                _ranking = createRanking();
             }
 
             return _ranking;
