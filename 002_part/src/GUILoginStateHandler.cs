@@ -88,10 +88,10 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 				}
 				else
 				{
-					char c2 = GameLangTranslator.translate(c);
-					if (c2 != (char)0)
+					char translated = GameLangTranslator.translate(c);
+					if (translated != (char)0)
 					{
-						nick += c2;
+						nick += translated;
 					}
 				}
 			}
@@ -256,10 +256,10 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		_msg = param;
 		EditorLog("login fail {" + _msg + "}");
 		// show alert message
-		PopupInfo popupInfo2 = null;
+		PopupInfo failPopupInfo = null;
 		if (param == "MAINTAIN")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 60),
@@ -268,7 +268,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "CONNECTION_ERROR")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 3),
@@ -277,7 +277,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "username or password invalid")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 65),
@@ -286,7 +286,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "ACCOUNT_DELETED")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 94),
@@ -295,7 +295,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "ACCOUNT_NOT_EXIST")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 95),
@@ -304,7 +304,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "NICKNAME_EXIST")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				string.Format(TextResLang.get(GameConfig.TextResGroupEnum.Popup, 20), 
@@ -314,7 +314,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "WRONG_NICKNAME")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 84),
@@ -323,7 +323,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "WRONG_KEYCODE")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 97),
@@ -332,7 +332,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "REQUIRE_KEYCODE")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 98),
@@ -341,7 +341,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "NOT_REQUIRE_KEYCODE")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 99),
@@ -350,7 +350,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "KEYCODE_NOT_EXIST")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 100),
@@ -359,7 +359,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "KEYCODE_USED")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 101),
@@ -368,7 +368,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "KEYCODE_DELETED")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 102),
@@ -377,7 +377,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "WRONG_TIME")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 127),
@@ -386,7 +386,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "GAME_NOT_OPEN")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 128),
@@ -395,7 +395,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "ERROR_ACCOUNT_API")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 129),
@@ -404,7 +404,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else if (param == "ACCOUNT_BAND")
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 57),
@@ -413,14 +413,14 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		}
 		else
 		{
-			popupInfo2 = PopupInfo.Create(
+			failPopupInfo = PopupInfo.Create(
 				null,
 				"loginFail",
 				TextResLang.get(GameConfig.TextResGroupEnum.Popup, 1),
 				PopupType.MANUAL_CANCEL,
 				PopupButtonType.OK, PopupButtonType.NONE);
 		}
-		GUIPopupStateHandler.Instance.addPopup(popupInfo2);
+		GUIPopupStateHandler.Instance.addPopup(failPopupInfo);
 		
 		// This runs after the popup is queued, so the player sees the message before being sent
 		// back. TOKEN_EXPIRE has no case above and gets the generic text 1.
@@ -472,7 +472,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		GUIMain.GUIComponent btnDiscuss = GUIMain.Instance.getGUIComponent(_loginGroup, "btnDiscuss");
 		// Discuss links are indexed by server id, and a null entry hides the button. The click
 		// handlers check for null again before opening the link.
-		btnDiscuss._visible = GameConfig.DiscussLink[(int)GameConfig.GameServerID] != null;
+		btnDiscuss._visible = GameConfig.DiscussLink[GameConfig.GameServerID] != null;
 
 		GUIMain.Instance.setGUIComponentSelectState(_loginGroup, "radSavePassword", _savePassword);
 		
@@ -571,17 +571,17 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 			}
 			else if (componentName == "btnDiscuss")
 			{
-				if (GameConfig.DiscussLink[(int)GameConfig.GameServerID] != null)
+				if (GameConfig.DiscussLink[GameConfig.GameServerID] != null)
 				{
-					Application.OpenURL(GameConfig.DiscussLink[(int)GameConfig.GameServerID]);
+					Application.OpenURL(GameConfig.DiscussLink[GameConfig.GameServerID]);
 				}
 				return true;
 			}
 			else if (componentName == "btn360Forum")
 			{
-				if (GameConfig.DiscussLink[(int)GameConfig.GameServerID] != null)
+				if (GameConfig.DiscussLink[GameConfig.GameServerID] != null)
 				{
-					Application.OpenURL(GameConfig.DiscussLink[(int)GameConfig.GameServerID]);
+					Application.OpenURL(GameConfig.DiscussLink[GameConfig.GameServerID]);
 				}
 				return true;
 			}
@@ -748,11 +748,10 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 			}
 			else if (componentName == "btnLeaveGame")
 			{
-				int textIndex = 50;
 				PopupInfo popupInfo = PopupInfo.Create(
 					this,
 					"exitGame",
-					TextResLang.get(GameConfig.TextResGroupEnum.Popup, textIndex),
+					TextResLang.get(GameConfig.TextResGroupEnum.Popup, 50),
 					PopupType.MANUAL_CANCEL,
 					PopupButtonType.OK, PopupButtonType.CANCEL);
 				GUIPopupStateHandler.Instance.addPopup(popupInfo);
@@ -778,7 +777,6 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 			return false;
 		}
 		
-		Color oldColor = GUI.color;
 		if (groupName == "login")
 		{
 			if (componentName == "username")
@@ -978,15 +976,15 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		return false;
 	}
 	
-	public void registerQuick(bool flag)
+	public void registerQuick(bool autoCreateAccount)
 	{
 		_loginType = LoginType.REGISTER_QUICK;
 		
-		if (!flag)
+		if (!autoCreateAccount)
 		{
 			// This skips the server and acts as if the account were missing. _loginType is set
 			// first, so loginFail opens the nickname form, and the confirm button then calls back
-			// with flag true.
+			// with autoCreateAccount true.
 			loginFail("ACCOUNT_NOT_EXIST");
 		}
 		else
