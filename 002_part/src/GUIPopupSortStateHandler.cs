@@ -98,32 +98,32 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 											 int 						listItemIndex, 
 											 GUIMain.GUIComponent 		component )
 	{
-		string 	cGCompoentGroupName 	= componentGroup._groupName;
-		string 	cComponentName 			= component._name;
+		string 	groupName 	= componentGroup._groupName;
+		string 	componentName 			= component._name;
 		
-		if (cGCompoentGroupName == "sortContent")
+		if (groupName == "sortContent")
 		{
-			if (cComponentName == "btnSelectSort" || 
-			    cComponentName == "txtSort")
+			if (componentName == "btnSelectSort" || 
+			    componentName == "txtSort")
 			{
 				// Opens or closes the sort-order dropdown.
 				_openedPopup = _openedPopup ? false : true;
 				return true;
 			}
-			else if (cComponentName == "chkChar")
+			else if (componentName == "chkChar")
 			{
 				_checkChar = !_checkChar;
 				return true;
 			}
-			else if (cComponentName == "chkSupporter")
+			else if (componentName == "chkSupporter")
 			{
 				_checkSupporter = !_checkSupporter;
 				return true;
 			}
-			else if (cComponentName == "chkWeapon0" || cComponentName == "chkWeapon1" || 
-					 cComponentName == "chkWeapon2" || cComponentName == "chkWeapon3" ||
-					 cComponentName == "chkWeapon4" || cComponentName == "chkWeapon5" ||
-					 cComponentName == "chkWeapon6" || cComponentName == "chkWeapon7" )
+			else if (componentName == "chkWeapon0" || componentName == "chkWeapon1" || 
+					 componentName == "chkWeapon2" || componentName == "chkWeapon3" ||
+					 componentName == "chkWeapon4" || componentName == "chkWeapon5" ||
+					 componentName == "chkWeapon6" || componentName == "chkWeapon7" )
 			{
 				string[] elements = 
 				{
@@ -137,7 +137,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				int compIndex = 0;	
 				for (int i = 0 ; i < elements.Length ; i++)
 				{
-					if (elements[i] == cComponentName)
+					if (elements[i] == componentName)
 					{
 						compIndex = i;	
 						break;
@@ -147,9 +147,9 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				_checkWeapon[compIndex] = !_checkWeapon[compIndex];	
 				return true;
 			}
-			else if (cComponentName == "chkHelmet"  ||
-					 cComponentName == "chkBodyArmor"  ||
-					 cComponentName == "chkLegArmor" )
+			else if (componentName == "chkHelmet"  ||
+					 componentName == "chkBodyArmor"  ||
+					 componentName == "chkLegArmor" )
 			{
 				string[] elements = 
 				{
@@ -159,7 +159,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				int compIndex = 0;	
 				for (int i = 0 ; i < elements.Length ; i++)
 				{
-					if (elements[i] == cComponentName)
+					if (elements[i] == componentName)
 					{
 						compIndex = i;	
 						break;
@@ -169,7 +169,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				_checkArmor[compIndex] = !_checkArmor[compIndex];	
 				return true;
 			}
-			else if (cComponentName == "chkSlotItem" )
+			else if (componentName == "chkSlotItem" )
 			{
 				string[] elements = 
 				{
@@ -179,7 +179,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				int compIndex = 0;	
 				for (int i = 0 ; i < elements.Length ; i++)
 				{
-					if (elements[i] == cComponentName)
+					if (elements[i] == componentName)
 					{
 						compIndex = i;	
 						break;
@@ -189,10 +189,10 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				_checkBaoZang[compIndex] = !_checkBaoZang[compIndex];	
 				return true;
 			}
-			else if (cComponentName == "chkSuiPan1" || 
-					 cComponentName == "chkSuiPan2" || 
-					 cComponentName == "chkSuiPan3" || 
-					 cComponentName == "chkSuiPan4" )
+			else if (componentName == "chkSuiPan1" || 
+					 componentName == "chkSuiPan2" || 
+					 componentName == "chkSuiPan3" || 
+					 componentName == "chkSuiPan4" )
 			{
 				string[] elements = 
 				{
@@ -202,7 +202,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				int compIndex = 0;	
 				for (int i = 0 ; i < elements.Length ; i++)
 				{
-					if (elements[i] == cComponentName)
+					if (elements[i] == componentName)
 					{
 						compIndex = i;	
 						break;
@@ -212,9 +212,9 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				_checkSuiPan[compIndex] = !_checkSuiPan[compIndex];	
 				return true;
 			}
-			else if (cComponentName == "chkFoodHp" || 
-					 cComponentName == "chkFoodMp" ||
-					 cComponentName == "chkRevive" )
+			else if (componentName == "chkFoodHp" || 
+					 componentName == "chkFoodMp" ||
+					 componentName == "chkRevive" )
 			{
 				string[] elements = 
 				{
@@ -224,7 +224,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				int compIndex = 0;	
 				for (int i = 0 ; i < elements.Length ; i++)
 				{
-					if (elements[i] == cComponentName)
+					if (elements[i] == componentName)
 					{
 						compIndex = i;	
 						break;
@@ -234,11 +234,11 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				_checkJunXu[compIndex] = !_checkJunXu[compIndex];	
 				return true;
 			}
-			else if (cComponentName == "chkRare0" || 
-					 cComponentName == "chkRare1" || 
-					 cComponentName == "chkRare2" || 
-					 cComponentName == "chkRare3" ||
-					 cComponentName == "chkRare4" )
+			else if (componentName == "chkRare0" || 
+					 componentName == "chkRare1" || 
+					 componentName == "chkRare2" || 
+					 componentName == "chkRare3" ||
+					 componentName == "chkRare4" )
 			{
 				string[] elements = 
 				{
@@ -248,7 +248,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				int compIndex = 0;	
 				for (int i = 0 ; i < elements.Length ; i++)
 				{
-					if (elements[i] == cComponentName)
+					if (elements[i] == componentName)
 					{
 						compIndex = i;	
 						break;
@@ -258,11 +258,11 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				_checkRare[compIndex] = !_checkRare[compIndex];	
 				return true;
 			}
-			else if (cComponentName == "chkStar0" || 
-					 cComponentName == "chkStar1" || 
-					 cComponentName == "chkStar2" || 
-					 cComponentName == "chkStar3" ||
-					 cComponentName == "chkStar4" )
+			else if (componentName == "chkStar0" || 
+					 componentName == "chkStar1" || 
+					 componentName == "chkStar2" || 
+					 componentName == "chkStar3" ||
+					 componentName == "chkStar4" )
 			{
 				string[] elements = 
 				{
@@ -272,7 +272,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				int compIndex = 0;	
 				for (int i = 0 ; i < elements.Length ; i++)
 				{
-					if (elements[i] == cComponentName)
+					if (elements[i] == componentName)
 					{
 						compIndex = i;	
 						break;
@@ -282,7 +282,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				_checkStar[compIndex] = !_checkStar[compIndex];	
 				return true;
 			}
-			else if (cComponentName == "btnOk")
+			else if (componentName == "btnOk")
 			{
 				// Filtering and sorting run only on confirm; ticking boxes just flips flags.
 				sort();
@@ -297,7 +297,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				GUIMain.Instance.setFreezeGUI(false);
 				return true;
 			}
-			else if (cComponentName == "btnCancel")
+			else if (componentName == "btnCancel")
 			{
 				// Cancel unfreezes without calling the delegate. Ticks changed before cancelling
 				// remain and apply on the next confirm unless display() resets them.
@@ -314,13 +314,13 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 												   int 								listItemIndex, 
 												   GUIMain.GUIComponent 			component )
 	{
-		string 	cGCompoentGroupName 	= componentGroup._groupName;
-		string 	cComponentName 			= component._name;
+		string 	groupName 	= componentGroup._groupName;
+		string 	componentName 			= component._name;
 		Rect	componentRect			= component._rect;		
 		
 		if (componentGroup._groupName == "sortBg")
 		{
-			if (cComponentName == "bg")
+			if (componentName == "bg")
 			{
 				Matrix4x4 	defaultGUIMatrix;
 		      
@@ -345,9 +345,9 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 		        return true;
 			}
 		}		
-		else if (cGCompoentGroupName == "sortContent")
+		else if (groupName == "sortContent")
 		{
-			if (cComponentName == "btnCancel" || cComponentName == "btnOk")
+			if (componentName == "btnCancel" || componentName == "btnOk")
 			{
 				// While the dropdown is open these buttons are drawn as plain textures with no
 				// click handling, so a pick in the dropdown cannot also confirm or cancel.
@@ -362,7 +362,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				
 				return true;
 			}
-			else if (cComponentName == "txtSort")
+			else if (componentName == "txtSort")
 			{
 				Color precolor = GUIMain._middleLeftLabel.normal.textColor;
 				// _middleLeftLabel is a shared static style, so its colour is restored after
@@ -389,7 +389,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				GUIMain._middleLeftLabel.normal.textColor = precolor;
 				return true;
 			}
-			else if (cComponentName == "sortListPopup")
+			else if (componentName == "sortListPopup")
 			{
 				if (_openedPopup)
 				{
@@ -424,9 +424,9 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				
 				return true;
 			}
-			else if (cComponentName == "chkRare0" || cComponentName == "chkRare1" || 
-					 cComponentName == "chkRare2" || cComponentName == "chkRare3" || 
-					 cComponentName == "chkRare4")
+			else if (componentName == "chkRare0" || componentName == "chkRare1" || 
+					 componentName == "chkRare2" || componentName == "chkRare3" || 
+					 componentName == "chkRare4")
 			{
 				string[] elements = 
 				{
@@ -439,7 +439,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				int 	compIndex = 0;	
 				for (int i = 0 ; i < elements.Length ; i++)
 				{
-					if (elements[i] == cComponentName)
+					if (elements[i] == componentName)
 					{
 						compIndex = i;	
 						break;
@@ -473,9 +473,9 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				
 				return true;
 			}
-			else if (cComponentName == "chkStar0" || cComponentName == "chkStar1" || 
-					 cComponentName == "chkStar2" || cComponentName == "chkStar3" ||
-					 cComponentName == "chkStar4")
+			else if (componentName == "chkStar0" || componentName == "chkStar1" || 
+					 componentName == "chkStar2" || componentName == "chkStar3" ||
+					 componentName == "chkStar4")
 			{
 				string[] elements = 
 				{
@@ -485,7 +485,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				int 	compIndex = 0;	
 				for (int i = 0 ; i < elements.Length ; i++)
 				{
-					if (elements[i] == cComponentName)
+					if (elements[i] == componentName)
 					{
 						compIndex = i;	
 						break;
@@ -523,7 +523,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 			}
 			else if (_filterMethod == FilterMethod.CANG_KU_JIANG_FU)
 			{
-				if (cComponentName == "chkChar")
+				if (componentName == "chkChar")
 				{
 					GUI.DrawTexture(componentRect, component._texture2DList[0]);							
 					if (_checkChar)
@@ -544,7 +544,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 					
 					return true;
 				}
-				else if (cComponentName == "chkSupporter")
+				else if (componentName == "chkSupporter")
 				{
 					GUI.DrawTexture(componentRect, component._texture2DList[0]);							
 					if (_checkSupporter)
@@ -568,10 +568,10 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 			}
 			else if (_filterMethod == FilterMethod.CANG_KU_WEAPON)
 			{
-				if (cComponentName == "chkWeapon0" || cComponentName == "chkWeapon1" || 
-				    cComponentName == "chkWeapon2" || cComponentName == "chkWeapon3" ||
-				    cComponentName == "chkWeapon4" || cComponentName == "chkWeapon5" ||
-				    cComponentName == "chkWeapon6" || cComponentName == "chkWeapon7" )
+				if (componentName == "chkWeapon0" || componentName == "chkWeapon1" || 
+				    componentName == "chkWeapon2" || componentName == "chkWeapon3" ||
+				    componentName == "chkWeapon4" || componentName == "chkWeapon5" ||
+				    componentName == "chkWeapon6" || componentName == "chkWeapon7" )
 				{
 					string[] elements = 
 					{
@@ -583,13 +583,14 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 					// weapon type value arrEquipWeaponIndex[i].
 					int[] arrEquipWeaponIndex = 
 					{
-						1, 2, 5, 7, 9, 11, 13, 15
+						(int)WeaponType.LSWORD, (int)WeaponType.SPEAR, (int)WeaponType.KNIFE, (int)WeaponType.WSWORD_2H,
+						(int)WeaponType.CLAW_2H, (int)WeaponType.GUN_2H, (int)WeaponType.NSHOOT_2H, (int)WeaponType.WMALLET_2H
 					};
 					
 					int 	compIndex = 0;	
 					for (int i = 0 ; i < elements.Length ; i++)
 					{
-						if (elements[i] == cComponentName)
+						if (elements[i] == componentName)
 						{
 							compIndex = i;	
 							break;
@@ -619,9 +620,9 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 			}
 			else if (_filterMethod == FilterMethod.CANG_KU_ARMOR)
 			{
-				if (cComponentName == "chkHelmet" || 
-				    cComponentName == "chkBodyArmor"  ||
-				    cComponentName == "chkLegArmor" )
+				if (componentName == "chkHelmet" || 
+				    componentName == "chkBodyArmor"  ||
+				    componentName == "chkLegArmor" )
 				{
 					string[] elements = 
 					{
@@ -636,7 +637,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 					int 	compIndex = 0;	
 					for (int i = 0 ; i < elements.Length ; i++)
 					{
-					  	if (elements[i] == cComponentName)
+					  	if (elements[i] == componentName)
 					  	{
 					  		compIndex = i;	
 					  		break;
@@ -666,7 +667,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 			}
 			else if (_filterMethod == FilterMethod.CANG_KU_BAO_ZANG)
 			{
-				if (cComponentName == "chkSlotItem")
+				if (componentName == "chkSlotItem")
 				{
 					string[] elements = 
 					{
@@ -681,7 +682,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 					int 	compIndex = 0;	
 					for (int i = 0 ; i < elements.Length ; i++)
 					{
-					  	if (elements[i] == cComponentName)
+					  	if (elements[i] == componentName)
 					  	{
 					  		compIndex = i;	
 					  		break;
@@ -711,10 +712,10 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 			}
 			else if (_filterMethod == FilterMethod.CANG_KU_SUI_PAN)
 			{
-				if (cComponentName == "chkSuiPan1" || 
-				    cComponentName == "chkSuiPan2" || 
-				    cComponentName == "chkSuiPan3" || 
-				    cComponentName == "chkSuiPan4" )
+				if (componentName == "chkSuiPan1" || 
+				    componentName == "chkSuiPan2" || 
+				    componentName == "chkSuiPan3" || 
+				    componentName == "chkSuiPan4" )
 				{
 					string[] elements = 
 					{
@@ -729,7 +730,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 					int 	compIndex = 0;	
 					for (int i = 0 ; i < elements.Length ; i++)
 					{
-					  	if (elements[i] == cComponentName)
+					  	if (elements[i] == componentName)
 					  	{
 					  		compIndex = i;	
 					  		break;
@@ -758,9 +759,9 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 			}
 			else if (_filterMethod == FilterMethod.CANG_KU_JUN_XU)
 			{
-				if (cComponentName == "chkFoodHp" || 
-				    cComponentName == "chkFoodMp" ||
-				    cComponentName == "chkRevive" )
+				if (componentName == "chkFoodHp" || 
+				    componentName == "chkFoodMp" ||
+				    componentName == "chkRevive" )
 				{
 					string[] elements = 
 					{
@@ -775,7 +776,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 					int 	compIndex = 0;	
 					for (int i = 0 ; i < elements.Length ; i++)
 					{
-					  	if (elements[i] == cComponentName)
+					  	if (elements[i] == componentName)
 					  	{
 					  		compIndex = i;	
 					  		break;
@@ -831,7 +832,7 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 			reset();
 			// When the caller passes this handler's own list, the copy is skipped; clearing it
 			// first would empty the source.
-			if ((object)inputItemCharSupporterInfoList != _inputList) 
+			if (inputItemCharSupporterInfoList != _inputList) 
 			{
 				_inputList.Clear();
 				foreach (ItemCharSupporterInfo iCSInfo in inputItemCharSupporterInfoList)
@@ -929,7 +930,8 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 				int 	cmpIdx	= -1;
 				int[] 	cmpArr  = new int[]
 				{
-					1, 2, 5, 7, 9, 11, 13, 15
+					(int)WeaponType.LSWORD, (int)WeaponType.SPEAR, (int)WeaponType.KNIFE, (int)WeaponType.WSWORD_2H,
+					(int)WeaponType.CLAW_2H, (int)WeaponType.GUN_2H, (int)WeaponType.NSHOOT_2H, (int)WeaponType.WMALLET_2H
 				};
 				
 				for (int i = 0 ; i < cmpArr.Length ; i++)
@@ -1049,18 +1051,18 @@ public class GUIPopupSortStateHandler : GUIStateHandler
 			
 			if (iCSInfo.canDisplayRare())
 			{
-				int  cmpRIdx   = iCSInfo.getRare();
+				int  rareIdx   = iCSInfo.getRare();
 				// Rarity 5 is checked against the last box, slot 4.
-				if (cmpRIdx == 5) cmpRIdx = 4;
+				if (rareIdx == 5) rareIdx = 4;
 				
-				if (!_checkRare[cmpRIdx]) continue;
+				if (!_checkRare[rareIdx]) continue;
 			}
 			
 			if (iCSInfo.canDisplayQuality())
 			{
-				int  cmpRIdx   = iCSInfo.getQuality();
+				int  qualityIdx   = iCSInfo.getQuality();
 				
-				if (!_checkStar[cmpRIdx]) continue;
+				if (!_checkStar[qualityIdx]) continue;
 			}
 			
 			//pass, add to list
