@@ -69,12 +69,12 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
         return "ZhengTaoStage";
     }
 
-    private void setGameConnectionEventHandler(bool flag)
+    private void setGameConnectionEventHandler(bool subscribe)
     {
         if (!GameConfig.OnlineMode) return;
         if (GameConnectionEvent.Instance == null) return;
 
-        if (flag)
+        if (subscribe)
         {
             // Subscribed in enterState and removed in leaveState. A new delegate for the same
             // method and target compares equal, so the removal matches. Unbalanced calls would
@@ -236,7 +236,7 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
         {
             if (componentName == "btnStartGlow") // btnStartGlow
             {
-                Color temp = GUI.color;
+                Color oldColor = GUI.color;
                 Color color = Color.white;
                 // Time.time % 1 restarts the pulse every second and samples the curve only between
                 // 0 and 1. The alpha starts at 0.3 and peaks at 1 after half a second.
@@ -245,7 +245,7 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
                     color.a--;
                 GUI.color = color;
                 GUI.DrawTexture(componentRect, component._texture2DList[0]);
-                GUI.color = temp;
+                GUI.color = oldColor;
                 return true;
             }
         }
@@ -255,8 +255,7 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
             {
                 if (_selectedStageInfo != null)
                 {
-                    int stageNameId = _selectedStageInfo.stageNameId;
-                    string stageName = TextResLang.get(GameConfig.TextResGroupEnum.Stage, stageNameId);
+                    string stageName = TextResLang.get(GameConfig.TextResGroupEnum.Stage, _selectedStageInfo.stageNameId);
                     GUI.Label(componentRect, stageName);
                 }
                 return true;
@@ -327,7 +326,6 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
             else if (componentName == "prize")
             {
                 int cash = _selectedStageInfo.rewardCash;
-                StageProgress stagePsg = Inventory.mainInstance.getStageProcess(_selectedStageInfo.stageId);
                 // A stage that has already been cleared shows the replay reward instead of the
                 // first-clear cash.
                 if (Inventory.mainInstance.isStageCleared(_selectedStageInfo.stageId))
@@ -370,12 +368,12 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
         {
             if (componentName == "360Rank")
             {
-                int rankCount = 3;
+                int minRankSlots = 3;
                 Rect scrollableViewRect = componentRect;
                 // The scroll content is at least three slots wide even with fewer friends. For
                 // example, five entries at a step of 110 give 550, and a group 330 wide can then
                 // scroll up to 220.
-                scrollableViewRect.width = Mathf.Max(rankCount, _rankInfoList.Count) * componentGroup._listItemDetail._nextItemDeltaX;
+                scrollableViewRect.width = Mathf.Max(minRankSlots, _rankInfoList.Count) * componentGroup._listItemDetail._nextItemDeltaX;
                 float maxScrolledX = scrollableViewRect.width - componentGroup._groupRect.width;
                 // The group's own _scrolledX drives the view. It is clamped and copied into
                 // _scrollPos every frame, so the position returned by BeginScrollView does not
@@ -512,8 +510,7 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
                 return;
             }
 
-            // INSTANCE_BASE_CHAPTER is used here as the id of the popup text.
-            PopupInfo popupInfo = PopupInfo.Create(this, "zhengTao", TextResLang.get(GameConfig.TextResGroupEnum.Popup, INSTANCE_BASE_CHAPTER), PopupType.MANUAL_CANCEL, PopupButtonType.NONE, PopupButtonType.NONE, 2f, -1, false);
+            PopupInfo popupInfo = PopupInfo.Create(this, "zhengTao", TextResLang.get(GameConfig.TextResGroupEnum.Popup, 11), PopupType.MANUAL_CANCEL, PopupButtonType.NONE, PopupButtonType.NONE, 2f, -1, false);
             GUIPopupStateHandler.Instance.addPopup(popupInfo);
 
             // These are static so they outlive this component. enterState reads them when it comes
