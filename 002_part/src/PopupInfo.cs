@@ -16,7 +16,7 @@ public class PopupInfo
 	    PopupHandler handler, 
 		string       popupId, 
 		string       tips, 
-		PopupType    popupTyle = PopupType.MANUAL_CANCEL, 
+		PopupType    popupType = PopupType.MANUAL_CANCEL, 
 		PopupButtonType btn1 = PopupButtonType.NONE, 
 		PopupButtonType btn2 = PopupButtonType.NONE, 
 		float        dismissTime = 2.0f,
@@ -29,10 +29,10 @@ public class PopupInfo
 			_handler           = handler,
 			_popupId           = popupId,
 			_tips              = tips,
-			_popupType         = popupTyle,
+			_popupType         = popupType,
 			_btnType1   	   = btn1,
 			_btnType2          = btn2,
-			_dismissTime       = ((int)popupTyle & 2) > 0?dismissTime:-1.0f,
+			_dismissTime       = ((int)popupType & (int)PopupType.AUTO_DISMISS) > 0?dismissTime:-1.0f,
 			_imgIndex		   = imgIndex,
 			_displayBtnClose   = displayBtnClose
 		};	
