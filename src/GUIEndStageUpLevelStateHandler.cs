@@ -9,6 +9,6 @@ public class GUIEndStageUpLevelStateHandler : GUIStateHandler
 	public static void back()
 	{
 		string level = Inventory.mainInstance.battleEndLevelName;
-		Application.LoadLevel(string.IsNullOrEmpty(level) ? "Rfo_chi_camp" : level);
+		Application.LoadLevel(string.IsNullOrEmpty(level) ? GameStart.CAMP_LEVEL : level);
 	}
 }

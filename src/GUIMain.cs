@@ -269,8 +269,8 @@ public class GUIMain : MonoBehaviour
 		{
 			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), _dummyTexture);
 		}
-		bool popup = GUIPopupStateHandler.Instance != null && GUIPopupStateHandler.Instance.hasPopup();
-		bool input = !popup && !_freezeGUI;
+		bool popupShown = GUIPopupStateHandler.Instance != null && GUIPopupStateHandler.Instance.hasPopup();
+		bool input = !popupShown && !_freezeGUI;
 		if (_sceneHandler != null && _sceneHandler.CurStateHandler != null)
 		{
 			drawLayout(_sceneHandler.CurStateHandler, null, input);
@@ -282,17 +282,17 @@ public class GUIMain : MonoBehaviour
 		GUITutorStateHandler tutor = GUITutorStateHandler.Instance;
 		if (tutor != null && tutor.CurStateHandler != null)
 		{
-			drawLayout(tutor, tutor.CurStateHandler, !popup && (!_freezeGUI || _nonFreezableName == tutor.getName()));
+			drawLayout(tutor, tutor.CurStateHandler, !popupShown && (!_freezeGUI || _nonFreezableName == tutor.getName()));
 		}
 		if (_freezeGUI && _nonFreezableName != null && (tutor == null || _nonFreezableName != tutor.getName()))
 		{
 			GUIStateHandler overlay = findHandler(_nonFreezableName);
 			if (overlay != null)
 			{
-				drawLayout(overlay, null, !popup);
+				drawLayout(overlay, null, !popupShown);
 			}
 		}
-		if (popup)
+		if (popupShown)
 		{
 			drawLayout(GUIPopupStateHandler.Instance, null, true);
 		}
@@ -466,8 +466,8 @@ public class GUIComponentGroupData
 				}
 				else if (option.StartsWith("text="))
 				{
-					string[] key = option.Substring(5).Split(':');
-					component._text = TextResLang.get((GameConfig.TextResGroupEnum)Enum.Parse(typeof(GameConfig.TextResGroupEnum), key[0]), int.Parse(key[1]));
+					string[] groupAndId = option.Substring(5).Split(':');
+					component._text = TextResLang.get((GameConfig.TextResGroupEnum)Enum.Parse(typeof(GameConfig.TextResGroupEnum), groupAndId[0]), int.Parse(groupAndId[1]));
 				}
 			}
 			component._texture2DList = Array.ConvertAll(textures.Split(','), name => makeTexture(name, component._rect));
@@ -488,12 +488,12 @@ public class GUIComponentGroupData
 
 	static Rect readRect(string[] words, int start)
 	{
-		float[] v = new float[4];
+		float[] values = new float[4];
 		for (int i = 0; i < 4; i++)
 		{
-			v[i] = float.Parse(words[start + i], CultureInfo.InvariantCulture);
+			values[i] = float.Parse(words[start + i], CultureInfo.InvariantCulture);
 		}
-		return new Rect(v[0], v[1], v[2], v[3]);
+		return new Rect(values[0], values[1], values[2], values[3]);
 	}
 
 	static Texture2D makeTexture(string spec, Rect rect)

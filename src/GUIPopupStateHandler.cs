@@ -25,7 +25,7 @@ public class GUIPopupStateHandler : GUISingleStateHandler<GUIPopupStateHandler>
 	/// <summary>Queues the popup; one showing that CAN_BE_REPLACE gives way to it at once.</summary>
 	public void addPopup(PopupInfo popupInfo)
 	{
-		if (_popups.Count > 0 && ((int)_popups[0]._popupType & (int)PopupType.CAN_BE_REPLACE) != 0)
+		if (_popups.Count > 0 && (_popups[0]._popupType & PopupType.CAN_BE_REPLACE) != 0)
 		{
 			_popups.RemoveAt(0);
 			_shownTime = Time.time;
@@ -85,7 +85,7 @@ public class GUIPopupStateHandler : GUISingleStateHandler<GUIPopupStateHandler>
 			GUI.DrawTexture(component._rect, component._texture2DList[0]);
 			// A MANUAL_CANCEL popup without buttons is cancelled by a tap on it.
 			bool noButton = popup._btnType1 == PopupButtonType.NONE && popup._btnType2 == PopupButtonType.NONE && !popup._displayBtnClose;
-			if (noButton && ((int)popup._popupType & (int)PopupType.MANUAL_CANCEL) != 0 && GUIMain.Instance.drawDummyButton(component._rect))
+			if (noButton && (popup._popupType & PopupType.MANUAL_CANCEL) != 0 && GUIMain.Instance.drawDummyButton(component._rect))
 			{
 				removeAt(0);
 			}

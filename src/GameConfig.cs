@@ -74,7 +74,7 @@ public class GameConfig
 				}
 			}
 		}
-		Func<string, bool, bool> flag = (key, value) => settings.ContainsKey(key) ? settings[key] == "true" : value;
+		Func<string, bool, bool> flag = (key, defaultValue) => settings.ContainsKey(key) ? settings[key] == "true" : defaultValue;
 		OnlineMode = flag("OnlineMode", false);
 		DebugMode = flag("DebugMode", false);
 		CopyRightMode = flag("CopyRightMode", false);

@@ -124,47 +124,47 @@ public class Inventory : ISaveSerializable
 		}
 	}
 
-	public void AppendSaveString(SaveSerializer s)
+	public void AppendSaveString(SaveSerializer serializer)
 	{
-		s.append("playerName", playerName);
-		s.append("cash", cash);
-		s.append("goldcoin", goldcoin);
-		s.append("battleEnergy", battleEnergy);
-		s.append("versusEnergy", versusEnergy);
-		s.append("nextUniqueId", _nextUniqueId);
+		serializer.append("playerName", playerName);
+		serializer.append("cash", cash);
+		serializer.append("goldcoin", goldcoin);
+		serializer.append("battleEnergy", battleEnergy);
+		serializer.append("versusEnergy", versusEnergy);
+		serializer.append("nextUniqueId", _nextUniqueId);
 		foreach (InvItemData item in invItemDataArray)
 		{
 			string slots = item.slotItemInfos == null ? string.Empty : string.Join(";", item.slotItemInfos.Select(slot => slot == null ? "0" : slot.itemId.ToString()));
-			s.append("item", string.Join(",", item.uniqueId, item.itemInfo.itemId, item.qty, item.quality, item.level, slots));
+			serializer.append("item", string.Join(",", item.uniqueId, item.itemInfo.itemId, item.qty, item.quality, item.level, slots));
 		}
 		foreach (CharAttrib charAttrib in charAttribArray)
 		{
-			s.append("char", string.Join(",", charAttrib.charUniqueId, charAttrib.charInfo.charInfoId, charAttrib.quality, charAttrib.level));
+			serializer.append("char", string.Join(",", charAttrib.charUniqueId, charAttrib.charInfo.charInfoId, charAttrib.quality, charAttrib.level));
 		}
 		foreach (SupporterAttrib supporter in supporterAttribArray)
 		{
-			s.append("supporter", string.Join(",", supporter.uniqueId, supporter.supporterInfo.charInfoId, supporter.quality, supporter.level));
+			serializer.append("supporter", string.Join(",", supporter.uniqueId, supporter.supporterInfo.charInfoId, supporter.quality, supporter.level));
 		}
-		s.append("equipedItems", string.Join(",", equipedItemUniqueIds));
-		s.append("battleChars", string.Join(",", battleCharUniqueIds));
-		s.append("unlockedEffects", string.Join(",", unlockedEffectArray));
-		s.append("tutorFlags", string.Join(",", tutorFlags.Select(f => f ? 1 : 0)));
-		s.append("bitFlags", string.Join(",", bitFlagArray));
+		serializer.append("equipedItems", string.Join(",", equipedItemUniqueIds));
+		serializer.append("battleChars", string.Join(",", battleCharUniqueIds));
+		serializer.append("unlockedEffects", string.Join(",", unlockedEffectArray));
+		serializer.append("tutorFlags", string.Join(",", tutorFlags.Select(f => f ? 1 : 0)));
+		serializer.append("bitFlags", string.Join(",", bitFlagArray));
 		foreach (StageProgress progress in stageProgressArray)
 		{
-			s.append("stage", string.Join(",", progress.stageId, progress.playCount, progress.winCount, progress.bestClearTime));
+			serializer.append("stage", string.Join(",", progress.stageId, progress.playCount, progress.winCount, progress.bestClearTime));
 		}
 		for (int i = 0; i < keycodeUsedArray.Count; i++)
 		{
-			s.append("keycodeUsed", keycodeUsedArray[i] + "," + keycodeUsedCountArray[i]);
+			serializer.append("keycodeUsed", keycodeUsedArray[i] + "," + keycodeUsedCountArray[i]);
 		}
 		foreach (string product in purchasedProductArray)
 		{
-			s.append("purchased", product);
+			serializer.append("purchased", product);
 		}
-		s.append("share", string.Join(",", shareCharInfoId, shareItemInfoId, shareCharLevel, shareItemModLevel, tryUseCharUniqueId));
-		s.append("dayDrawPrizeCount", _dayDrawPrizeCount);
-		s.append("lastDrawPrizeTime", _lastDrawPrizeTime.ToString("o", CultureInfo.InvariantCulture));
+		serializer.append("share", string.Join(",", shareCharInfoId, shareItemInfoId, shareCharLevel, shareItemModLevel, tryUseCharUniqueId));
+		serializer.append("dayDrawPrizeCount", _dayDrawPrizeCount);
+		serializer.append("lastDrawPrizeTime", _lastDrawPrizeTime.ToString("o", CultureInfo.InvariantCulture));
 	}
 
 	/// <summary>Reads the saved game, or starts a new player when there is none.</summary>
@@ -176,9 +176,9 @@ public class Inventory : ISaveSerializable
 			newPlayer();
 			return;
 		}
-		Dictionary<string, List<string>> v = SaveSerializer.read(saved);
-		Func<string, string> one = key => v.ContainsKey(key) ? v[key][0] : string.Empty;
-		Func<string, List<string>> all = key => v.ContainsKey(key) ? v[key] : new List<string>();
+		Dictionary<string, List<string>> values = SaveSerializer.read(saved);
+		Func<string, string> one = key => values.ContainsKey(key) ? values[key][0] : string.Empty;
+		Func<string, List<string>> all = key => values.ContainsKey(key) ? values[key] : new List<string>();
 		Func<string, int[]> ints = key => one(key).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 		playerName = one("playerName");
 		cash = int.Parse(one("cash"));
@@ -188,27 +188,27 @@ public class Inventory : ISaveSerializable
 		_nextUniqueId = int.Parse(one("nextUniqueId"));
 		foreach (string line in all("item"))
 		{
-			string[] c = line.Split(',');
-			InvItemData item = InvItemData.createItemData(invItemInfoRes.getItemInfo(int.Parse(c[1])), int.Parse(c[2]), int.Parse(c[3]));
-			item.uniqueId = int.Parse(c[0]);
-			item.level = int.Parse(c[4]);
-			item.slotItemInfos = c[5].Length == 0 ? null : c[5].Split(';').Select(id => invItemInfoRes.getItemInfo(int.Parse(id))).ToArray();
+			string[] fields = line.Split(',');
+			InvItemData item = InvItemData.createItemData(invItemInfoRes.getItemInfo(int.Parse(fields[1])), int.Parse(fields[2]), int.Parse(fields[3]));
+			item.uniqueId = int.Parse(fields[0]);
+			item.level = int.Parse(fields[4]);
+			item.slotItemInfos = fields[5].Length == 0 ? null : fields[5].Split(';').Select(id => invItemInfoRes.getItemInfo(int.Parse(id))).ToArray();
 			invItemDataArray.Add(item);
 		}
 		foreach (string line in all("char"))
 		{
-			int[] c = line.Split(',').Select(int.Parse).ToArray();
-			CharAttrib charAttrib = CharAttrib.createCharAttrib(charInfoRes.getCharInfo(c[1]), c[2]);
-			charAttrib.charUniqueId = c[0];
-			charAttrib.level = c[3];
+			int[] fields = line.Split(',').Select(int.Parse).ToArray();
+			CharAttrib charAttrib = CharAttrib.createCharAttrib(charInfoRes.getCharInfo(fields[1]), fields[2]);
+			charAttrib.charUniqueId = fields[0];
+			charAttrib.level = fields[3];
 			charAttribArray.Add(charAttrib);
 		}
 		foreach (string line in all("supporter"))
 		{
-			int[] c = line.Split(',').Select(int.Parse).ToArray();
-			SupporterAttrib supporter = SupporterAttrib.createSupporterAttrib(supporterInfoRes.getSupporterInfo(c[1]), c[2]);
-			supporter.uniqueId = c[0];
-			supporter.level = c[3];
+			int[] fields = line.Split(',').Select(int.Parse).ToArray();
+			SupporterAttrib supporter = SupporterAttrib.createSupporterAttrib(supporterInfoRes.getSupporterInfo(fields[1]), fields[2]);
+			supporter.uniqueId = fields[0];
+			supporter.level = fields[3];
 			supporterAttribArray.Add(supporter);
 		}
 		equipedItemUniqueIds = ints("equipedItems").ToList();
@@ -218,14 +218,14 @@ public class Inventory : ISaveSerializable
 		bitFlagArray = ints("bitFlags");
 		foreach (string line in all("stage"))
 		{
-			int[] c = line.Split(',').Select(int.Parse).ToArray();
-			stageProgressArray.Add(new StageProgress { stageId = c[0], playCount = c[1], winCount = c[2], bestClearTime = c[3] });
+			int[] fields = line.Split(',').Select(int.Parse).ToArray();
+			stageProgressArray.Add(new StageProgress { stageId = fields[0], playCount = fields[1], winCount = fields[2], bestClearTime = fields[3] });
 		}
 		foreach (string line in all("keycodeUsed"))
 		{
-			string[] c = line.Split(',');
-			keycodeUsedArray.Add(c[0]);
-			keycodeUsedCountArray.Add(int.Parse(c[1]));
+			string[] fields = line.Split(',');
+			keycodeUsedArray.Add(fields[0]);
+			keycodeUsedCountArray.Add(int.Parse(fields[1]));
 		}
 		purchasedProductArray = all("purchased");
 		int[] share = ints("share");
@@ -242,38 +242,38 @@ public class Inventory : ISaveSerializable
 	/// "item ID QTY QUALITY [equip]", "char ID QUALITY [battle]", "supporter ID QUALITY".</summary>
 	void newPlayer()
 	{
-		foreach (string[] c in InfoRes<InvItemInfo>.readTable("NewPlayer"))
+		foreach (string[] columns in InfoRes<InvItemInfo>.readTable("NewPlayer"))
 		{
-			switch (c[0])
+			switch (columns[0])
 			{
 			case "cash":
-				cash = int.Parse(c[1]);
+				cash = int.Parse(columns[1]);
 				break;
 			case "goldcoin":
-				goldcoin = int.Parse(c[1]);
+				goldcoin = int.Parse(columns[1]);
 				break;
 			case "battleEnergy":
-				battleEnergy = int.Parse(c[1]);
+				battleEnergy = int.Parse(columns[1]);
 				break;
 			case "versusEnergy":
-				versusEnergy = int.Parse(c[1]);
+				versusEnergy = int.Parse(columns[1]);
 				break;
 			case "item":
-				InvItemData item = addItem(invItemInfoRes.getItemInfo(int.Parse(c[1])), int.Parse(c[2]), int.Parse(c[3]));
-				if (c.Length > 4)
+				InvItemData item = addItem(invItemInfoRes.getItemInfo(int.Parse(columns[1])), int.Parse(columns[2]), int.Parse(columns[3]));
+				if (columns.Length > 4)
 				{
 					equipedItemUniqueIds.Add(item.uniqueId);
 				}
 				break;
 			case "char":
-				CharAttrib charAttrib = addChar(charInfoRes.getCharInfo(int.Parse(c[1])), int.Parse(c[2]));
-				if (c.Length > 3)
+				CharAttrib charAttrib = addChar(charInfoRes.getCharInfo(int.Parse(columns[1])), int.Parse(columns[2]));
+				if (columns.Length > 3)
 				{
 					battleCharUniqueIds.Add(charAttrib.charUniqueId);
 				}
 				break;
 			case "supporter":
-				addSupporter(supporterInfoRes.getSupporterInfo(int.Parse(c[1])), int.Parse(c[2]));
+				addSupporter(supporterInfoRes.getSupporterInfo(int.Parse(columns[1])), int.Parse(columns[2]));
 				break;
 			}
 		}

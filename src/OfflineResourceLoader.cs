@@ -32,7 +32,7 @@ public class OfflineResourceLoader
 		yield return 0;
 		inventory.loadGame();
 		Inventory.mainInstance = inventory;
-		progress(6, steps);
+		progress(steps, steps);
 	}
 
 	/// <summary>The item mall table: "id productIdentifier paycode payRMB addGoldcoin doubleGain
@@ -40,18 +40,18 @@ public class OfflineResourceLoader
 	public void loadItemmall(Action<bool, GameItemmallData> callback)
 	{
 		GameItemmallData itemmallData = new GameItemmallData();
-		foreach (string[] c in InfoRes<InvItemInfo>.readTable("Itemmall"))
+		foreach (string[] columns in InfoRes<InvItemInfo>.readTable("Itemmall"))
 		{
 			GameItemmallData.Data data = new GameItemmallData.Data();
-			data._id = int.Parse(c[0]);
-			data._productIdentifier = c[1] == "GOLDCOIN150" ? GameConfig.GOLDCOIN150_IDENTIFIER()
-				: c[1] == "GOLDCOIN300" ? GameConfig.GOLDCOIN300_IDENTIFIER()
-				: c[1] == "GOLDCOIN500" ? GameConfig.GOLDCOIN500_IDENTIFIER() : c[1];
-			data._paycode = c[2];
-			data._payRMB = float.Parse(c[3], CultureInfo.InvariantCulture);
-			data._addGoldcoin = int.Parse(c[4]);
-			data._enableDoubleGain = int.Parse(c[5]);
-			data._giveQty3 = int.Parse(c[6]);
+			data._id = int.Parse(columns[0]);
+			data._productIdentifier = columns[1] == "GOLDCOIN150" ? GameConfig.GOLDCOIN150_IDENTIFIER()
+				: columns[1] == "GOLDCOIN300" ? GameConfig.GOLDCOIN300_IDENTIFIER()
+				: columns[1] == "GOLDCOIN500" ? GameConfig.GOLDCOIN500_IDENTIFIER() : columns[1];
+			data._paycode = columns[2];
+			data._payRMB = float.Parse(columns[3], CultureInfo.InvariantCulture);
+			data._addGoldcoin = int.Parse(columns[4]);
+			data._enableDoubleGain = int.Parse(columns[5]);
+			data._giveQty3 = int.Parse(columns[6]);
 			itemmallData._dataList.Add(data);
 		}
 		callback(itemmallData._dataList.Count > 0, itemmallData);

@@ -16,32 +16,32 @@ public class StageInfoRes
 	public StageInfoRes(InvItemInfoRes itemInfoRes, CharInfoRes charInfoRes, SupporterInfoRes supporterInfoRes)
 	{
 		List<StageInfo> list = new List<StageInfo>();
-		foreach (string[] c in InfoRes<InvItemInfo>.readTable("Stage"))
+		foreach (string[] columns in InfoRes<InvItemInfo>.readTable("Stage"))
 		{
 			StageInfo info = new StageInfo();
-			info.stageId = int.Parse(c[0]);
-			info.name = "stage" + c[0];
+			info.stageId = int.Parse(columns[0]);
+			info.name = "stage" + columns[0];
 			info.stageNameId = info.stageId;
-			info.chapterNameId = int.Parse(c[1]);
-			info.hardMode = int.Parse(c[2]);
-			info.reqStageId = int.Parse(c[3]);
-			info.reqEnergy = int.Parse(c[4]);
-			info.rewardCash = int.Parse(c[5]);
-			info.replayRewardCash = int.Parse(c[6]);
-			info.levelName = c[7];
-			info.battleWaveName = c[8] == "-" ? null : c[8];
+			info.chapterNameId = int.Parse(columns[1]);
+			info.hardMode = int.Parse(columns[2]);
+			info.reqStageId = int.Parse(columns[3]);
+			info.reqEnergy = int.Parse(columns[4]);
+			info.rewardCash = int.Parse(columns[5]);
+			info.replayRewardCash = int.Parse(columns[6]);
+			info.levelName = columns[7];
+			info.battleWaveName = columns[8] == "-" ? null : columns[8];
 			info.mapTexture = new Texture2D(400, 240);
 			info.mapTexture.name = "map" + info.stageId;
-			info.winBossNameIds = c[9] == "-" ? new int[0] : Array.ConvertAll(c[9].Split(','), int.Parse);
-			info.rewardRandomItems = c[10] == "-" ? new RewardItemRec[0] : Array.ConvertAll(c[10].Split(','), reward =>
+			info.winBossNameIds = columns[9] == "-" ? new int[0] : Array.ConvertAll(columns[9].Split(','), int.Parse);
+			info.rewardRandomItems = columns[10] == "-" ? new RewardItemRec[0] : Array.ConvertAll(columns[10].Split(','), reward =>
 			{
-				string[] r = reward.Split(':');
-				int id = int.Parse(r[1]);
+				string[] parts = reward.Split(':');
+				int id = int.Parse(parts[1]);
 				RewardItemRec rec = new RewardItemRec();
-				rec.itemInfo = r[0] == "item" ? itemInfoRes.getItemInfo(id) : null;
-				rec.charBaseInfo = r[0] == "char" ? (CharBaseInfo)charInfoRes.getCharInfo(id) : r[0] == "supporter" ? supporterInfoRes.getSupporterInfo(id) : null;
-				rec.qtyMin = int.Parse(r[2]);
-				rec.qtyMax = int.Parse(r[3]);
+				rec.itemInfo = parts[0] == "item" ? itemInfoRes.getItemInfo(id) : null;
+				rec.charBaseInfo = parts[0] == "char" ? (CharBaseInfo)charInfoRes.getCharInfo(id) : parts[0] == "supporter" ? supporterInfoRes.getSupporterInfo(id) : null;
+				rec.qtyMin = int.Parse(parts[2]);
+				rec.qtyMax = int.Parse(parts[3]);
 				return rec;
 			});
 			list.Add(info);
