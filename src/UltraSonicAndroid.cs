@@ -145,19 +145,19 @@ public class UltraSonicAndroid : MonoBehaviour
     private static void doSend()
     {
         int pos = 0;
-        int tmpReadLen = 0;
-        int[] tmpReadC = new int[readLength];
+        int chunkLength = 0;
+        int[] chunk = new int[readLength];
         wave32f = new float[52207];
         for (int i = 0; i < 37; i++)
         {
-            tmpReadLen = GetCodeWave(ref sendBuffer, readLength);
-            if (tmpReadLen > 0)
+            chunkLength = GetCodeWave(ref sendBuffer, readLength);
+            if (chunkLength > 0)
             {
-                Marshal.Copy(sendBuffer, tmpReadC, 0, readLength);
+                Marshal.Copy(sendBuffer, chunk, 0, readLength);
                 // The byte offset is pos*4 because both int and float are 4 bytes. The ints are
                 // copied bitwise into the float array.
-                Buffer.BlockCopy(tmpReadC, 0, wave32f, pos * 4, tmpReadLen * 4);
-                pos += tmpReadLen;
+                Buffer.BlockCopy(chunk, 0, wave32f, pos * 4, chunkLength * 4);
+                pos += chunkLength;
             }
         }
         // Filling the clip and playback are left to Update on the main thread.

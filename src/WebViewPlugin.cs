@@ -12,9 +12,9 @@ public class WebViewPlugin
     public static void showDialog(string url, System.Collections.Generic.Dictionary<string, string> postParameters, string msgHandler) {
         using ( AndroidJavaClass jWebView = new AndroidJavaClass ("com.albelix.unitywebview.UnityWebView") )
         {
-            using( AndroidJavaClass jSDK = new AndroidJavaClass("com.unity3d.player.UnityPlayer") )
+            using( AndroidJavaClass jUnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer") )
             {
-                using( AndroidJavaObject jo = jSDK.GetStatic<AndroidJavaObject>( "currentActivity" ) )
+                using( AndroidJavaObject jo = jUnityPlayer.GetStatic<AndroidJavaObject>( "currentActivity" ) )
                 {
                     using( AndroidJavaObject map = convertToMap(postParameters) )
                     {

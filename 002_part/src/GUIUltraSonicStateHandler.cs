@@ -256,11 +256,11 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
    public override bool onDummyDrawComponent(GUIMain.GUIComponentGroup componentGroup, int listItemIndex, GUIMain.GUIComponent component) {
       // 取得GUI標籤事件
       string groupName = componentGroup._groupName;
-      string buttonName = component._name;
+      string componentName = component._name;
       Rect rect = component._rect;
 
       if(groupName == "ultrasonic2") {
-         if(buttonName == "listener") {
+         if(componentName == "listener") {
             if(_sendingState == 0) {
                GUI.DrawTexture(rect, component._texture2DList[0]);
             } else {
@@ -289,7 +289,7 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
          }
          return true;
       } else if(groupName == "ultrasonic3") {
-         if(buttonName == "listener") {
+         if(componentName == "listener") {
 
             float t = (Time.time / 1.4f) % 1;
                
@@ -314,7 +314,7 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
             return true;
          }
 	  } else if(groupName == "ultrasonic4") {
-         if(buttonName == "icon") {
+         if(componentName == "icon") {
              int numCols = 9;
              int numRows = 6;
              int iconWidth = 96;
@@ -371,7 +371,7 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
    }
 
    public void OnReceivedUltrasonicCode(ulong code, int len, int version) {
-      if(_sendingState == 2 && len == 40) {
+      if(_sendingState == 2 && len == (int)UltraSonicAndroid.CodeLen.Code25Bit) {
          // 收到回傳的金錢
          _sendingState = 3;
          _receivedMoney = (int)code;
@@ -381,7 +381,7 @@ public class GUIUltraSonicStateHandler : GUIStateHandler, PopupHandler {
       PopupInfo popupInfo = null;
       UltrasonicKeycodeInfo keycodeInfo = getKeycodeInfo((int)code);
       if(keycodeInfo == null) {
-         if(len == 21) {
+         if(len == (int)UltraSonicAndroid.CodeLen.Code12Bit) {
             if(code >= 4080 && code < 4095) {
                // 編碼4080-4094
                _ultrasonicReceiveData.Clear();
