@@ -467,8 +467,8 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		
 		_loginSetNickNameGroup._visible = false;
 		
-		GUIMain.GUIComponent btnChinaMobile = GUIMain.Instance.getGUIComponent(_loginGroup, "btnQuickLogin");
-		btnChinaMobile._visible = false;
+		GUIMain.GUIComponent btnQuickLogin = GUIMain.Instance.getGUIComponent(_loginGroup, "btnQuickLogin");
+		btnQuickLogin._visible = false;
 		GUIMain.GUIComponent btnDiscuss = GUIMain.Instance.getGUIComponent(_loginGroup, "btnDiscuss");
 		// Discuss links are indexed by server id, and a null entry hides the button. The click
 		// handlers check for null again before opening the link.
@@ -479,7 +479,7 @@ public class GUILoginStateHandler : GUIStateHandler, PopupHandler
 		// Quick login is hidden by default and shown only when the config enables it.
 		if (GameConfig.ENABLE_QUICK_LOGIN)
 		{
-			btnChinaMobile._visible = true;
+			btnQuickLogin._visible = true;
 		}
 	}
 

@@ -277,9 +277,9 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
                 componentRect.y = _zhengTaoStage360RankGroup._visible ? 330 : 422;
                 GUI.Label(componentRect, TextResLang.get(GameConfig.TextResGroupEnum.Extra, 0), GUIMain._middleLeftLabel);
 
-                int Hour = 0;
-                int Minute = 0;
-                int Second = 0;
+                int hours = 0;
+                int minutes = 0;
+                int seconds = 0;
 
                 StageProgress stageProgress = Inventory.mainInstance.getStageProcess(_selectedStageInfo.stageId);
 
@@ -290,12 +290,12 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
                     // 3725 seconds shows as 1, 2, 5. Whole days beyond 24 hours are not shown.
                     TimeSpan bestTime = TimeSpan.FromSeconds(stageProgress.bestClearTime);
 
-                    Hour = bestTime.Hours;
-                    Minute = bestTime.Minutes;
-                    Second = bestTime.Seconds;
+                    hours = bestTime.Hours;
+                    minutes = bestTime.Minutes;
+                    seconds = bestTime.Seconds;
                 }
 
-                GUI.Label(componentRect, string.Format(TextResLang.get(GameConfig.TextResGroupEnum.Extra, 1), Hour, Minute, Second), GUIMain._middleRightLabel);
+                GUI.Label(componentRect, string.Format(TextResLang.get(GameConfig.TextResGroupEnum.Extra, 1), hours, minutes, seconds), GUIMain._middleRightLabel);
                 return true;
             }
             else if (componentName == "winCondition")
@@ -604,15 +604,15 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
                 // 找下一个关卡
                 for (int j = _stageInfoRes.stageInfoArray.Length - 1; j >= 0; j--)
                 {
-                    StageInfo tmpStageInfo = _stageInfoRes.stageInfoArray[j];
-                    if (tmpStageInfo == null)
+                    StageInfo nextStageInfo = _stageInfoRes.stageInfoArray[j];
+                    if (nextStageInfo == null)
                         continue;
-                    if (tmpStageInfo.hardMode == hardMode)
+                    if (nextStageInfo.hardMode == hardMode)
                     {
-                        if (tmpStageInfo.reqStageId == stageInfo.stageId)
+                        if (nextStageInfo.reqStageId == stageInfo.stageId)
                         {
-                            if (Inventory.mainInstance.isStageRequirementPass(tmpStageInfo) > 0)
-                                selectChapter(tmpStageInfo.chapterNameId, tmpStageInfo.hardMode, tmpStageInfo.stageId);
+                            if (Inventory.mainInstance.isStageRequirementPass(nextStageInfo) > 0)
+                                selectChapter(nextStageInfo.chapterNameId, nextStageInfo.hardMode, nextStageInfo.stageId);
                             else
                                 selectChapter(stageInfo.chapterNameId, stageInfo.hardMode, stageInfo.stageId);
                             return;
@@ -645,15 +645,15 @@ public class GUIZhengTaoStageOldStateHandler : GUIStateHandler, PopupHandler
                 // 找下一个关卡
                 for (int j = _stageInfoRes.stageInfoArray.Length - 1; j >= 0; j--)
                 {
-                    StageInfo tmpStageInfo = _stageInfoRes.stageInfoArray[j];
-                    if (tmpStageInfo == null)
+                    StageInfo nextStageInfo = _stageInfoRes.stageInfoArray[j];
+                    if (nextStageInfo == null)
                         continue;
-                    if (tmpStageInfo.hardMode == hardMode)
+                    if (nextStageInfo.hardMode == hardMode)
                     {
-                        if (tmpStageInfo.reqStageId == stageInfo.stageId)
+                        if (nextStageInfo.reqStageId == stageInfo.stageId)
                         {
-                            if (Inventory.mainInstance.isStageRequirementPass(tmpStageInfo) > 0)
-                                selectChapter(tmpStageInfo.chapterNameId, tmpStageInfo.hardMode, tmpStageInfo.stageId);
+                            if (Inventory.mainInstance.isStageRequirementPass(nextStageInfo) > 0)
+                                selectChapter(nextStageInfo.chapterNameId, nextStageInfo.hardMode, nextStageInfo.stageId);
                             else
                                 selectChapter(stageInfo.chapterNameId, stageInfo.hardMode, stageInfo.stageId);
                             return;

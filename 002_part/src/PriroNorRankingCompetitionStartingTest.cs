@@ -98,7 +98,7 @@ public class PriroNorRankingCompetitionStartingTest : RankingBase, IPriroNorRank
             int user_rank = int.Parse(resultArray[1]);
             int levelID = int.Parse(resultArray[2]);
             int teamId = int.Parse(resultArray[3]);
-            string myanwser = resultArray[4];
+            string myAnswer = resultArray[4];
             switch (result)
             {
                 case 200:
